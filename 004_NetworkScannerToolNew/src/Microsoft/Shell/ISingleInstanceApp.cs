@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Windows;
+
+namespace Microsoft.Shell
+{
+    public interface ISingleInstanceApp
+    {
+        bool SignalExternalCommandLineArgs(IList<string> args);
+    }
+}
