@@ -322,7 +322,7 @@ namespace NetworkScannerToolNew
             {                
                 if (string.IsNullOrEmpty(path))
                 {
-                    path = FileHelper.GetNstAppDataPath("5.0", "NstConfig.xml");
+                    path = FileHelper.GetNstAppDataPath("2.0.10", "NstConfig.xml");
                 }
                 string CurrentUserName = WindowsIdentityName;
                 if (File.Exists(path))
@@ -387,21 +387,21 @@ namespace NetworkScannerToolNew
                 LogUtility.Logger.EnableLog = System.Convert.ToBoolean(System.Configuration.ConfigurationManager.AppSettings["EnableLog"]);
                 Logger.expiryDays = System.Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["ExpiryDays"]);
                 Logger.fileSize = System.Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["FileSizeInMB"]);
-                Logger.Path = FileHelper.GetNstAppDataPath(new string[] {"5.0", "LogData"}, "");                
+                Logger.Path = FileHelper.GetNstAppDataPath(new string[] {"2.0.10", "LogData"}, "");                
                 FileVersionInfo fv = FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
                 Logger.AssemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + "-" + fv.FileVersion;
                 if (!string.IsNullOrEmpty(System.Configuration.ConfigurationManager.AppSettings["CPOUrl"]))
                 {
                     CPOURL = System.Configuration.ConfigurationManager.AppSettings["CPOUrl"];
                 }
-                App.NSTDataXML = FileHelper.GetNstAppDataPath("5.0", "NSTData.xml");
-                App.FolderMonitorDataXML = FileHelper.GetNstAppDataPath("5.0", "FolderMonitorData.xml");
-                NstConfigXML = FileHelper.GetNstAppDataPath("5.0", "NstConfig.xml");
+                App.NSTDataXML = FileHelper.GetNstAppDataPath("2.0.10", "NSTData.xml");
+                App.FolderMonitorDataXML = FileHelper.GetNstAppDataPath("2.0.10", "FolderMonitorData.xml");
+                NstConfigXML = FileHelper.GetNstAppDataPath("2.0.10", "NstConfig.xml");
                 NSTFileFolderIndexXML = FileHelper.GetComposerAppDataPath("5.0", "ComposerWorkAreaFileIndex.xml");
-                App.commandLineXML = FileHelper.GetNstAppDataPath("5.0", "CommandLine.xml");
+                App.commandLineXML = FileHelper.GetNstAppDataPath("2.0.10", "CommandLine.xml");
                 App.NSTAppData = FileHelper.GetNstLocalAppDataPath();                
-                CustomSizeRegistrationXML = FileHelper.GetNstAppDataPath("5.0", "CustomSizeRegistration.xml");
-                RemoteScanSettingsXML = FileHelper.GetNstAppDataPath("5.0", "RemoteScanSettings.xml");
+                CustomSizeRegistrationXML = FileHelper.GetNstAppDataPath("2.0.10", "CustomSizeRegistration.xml");
+                RemoteScanSettingsXML = FileHelper.GetNstAppDataPath("2.0.10", "RemoteScanSettings.xml");
                 App.OCRAppDataPath = FileHelper.GetLocalRoamingAppDataPath("OCR");
 
 

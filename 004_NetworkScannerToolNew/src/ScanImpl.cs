@@ -246,7 +246,7 @@ namespace NetworkScannerToolNew
                     char[] charsToTrim = {'\\', '?', '<', '>', '"', '/', ':', '|', '*' };
                     try
                     {
-                        path = SerializeManager.FileHelper.GetNstAppDataPath(new string[] { "5.0", "RemoteScannnedFiles" }, string.Empty, false);
+                        path = SerializeManager.FileHelper.GetNstAppDataPath(new string[] { "2.0.10", "RemoteScannnedFiles" }, string.Empty, false);
                         
                         if (!Directory.Exists(path))
                         {
