@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace NetworkScannerToolNew
+namespace SerializeManager
 {
     public class AutoDetectSettings
     {
@@ -18,8 +18,8 @@ namespace NetworkScannerToolNew
         private bool _isAllSubsetsEnabled;
         private bool _isRangeBasedDiscoveryEnabled;
 
-        public bool Snmpv1Status { get => _snmpv1Status; set => _snmpv1Status = value; }
-        public bool Snmpv3Status { get => _snmpv3Status; set => _snmpv3Status = value; }
+        public bool SNMPV1Status { get => _snmpv1Status; set => _snmpv1Status = value; }
+        public bool SNMPV3Status { get => _snmpv3Status; set => _snmpv3Status = value; }
 
         public string UserName { get => _userName; set => _userName = value; }
         public string AuthProtocol { get => _authProtocol; set => _authProtocol = value; }
