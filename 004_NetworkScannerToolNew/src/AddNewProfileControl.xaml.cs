@@ -38,22 +38,6 @@ namespace NetworkScannerToolNew
         public string ProfileName { get; set; }
         public bool profileStatus { get; set; }
     }
-    /// <summary>
-    /// Pairs a profile name with the ProfileOrCopierUserAction recorded for it.
-    /// </summary>
-    public struct DirtyProfile
-    {
-        public string ProfileName { get; set; }
-        public ProfileOrCopierUserAction UserAction { get; set; }
-    }
-    /// <summary>
-    /// Same shape as DirtyProfile but keyed by a scanner ID string instead of a profile name.
-    /// </summary>
-    public struct DirtySacnner
-    {
-        public string ID { get; set; }
-        public ProfileOrCopierUserAction UserAction { get; set; }
-    }
 
     #endregion Structure
 
