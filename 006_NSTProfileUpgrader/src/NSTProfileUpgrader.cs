@@ -7,6 +7,8 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Collections.Generic;
 using SerializeManager;
+using LogUtility;
+using NSTProfileUpgrader.PInvoke_Native;
 using System.Linq;
 using System.Security.Principal;
 

@@ -1,4 +1,5 @@
 using System;
+using LogUtility;
 
 namespace NSTProfileUpgrader
 {
