@@ -9,7 +9,7 @@ namespace DrataVo
     public class EditXlsx
     {
         private XmlDocument _xmlDoc;
-        private CPOAccess.FileCompressionService _FileCompression = new CPOAccess.FileCompressionService();
+        private FileCompressionService _FileCompression = new FileCompressionService();
         private string _szUnCompPath = string.Empty;
         private string _szTempPath = string.Empty;
         private string _xmlSheetPath = string.Empty;
@@ -1422,7 +1422,7 @@ namespace DrataVo
     {
         private string _szTempPath = string.Empty;
         private string _szUnCompPath = string.Empty;
-        private CPOAccess.FileCompressionService _FileCompression = new CPOAccess.FileCompressionService();
+        private FileCompressionService _FileCompression = new FileCompressionService();
 
         private void FileCopyToTemp(string szOrgPath)
         {

@@ -5,11 +5,7 @@
 using System;
 using System.Windows.Controls;
 using System.Windows;
-using NSTPrettyPDF;
 using System.Collections.Concurrent;
-using CPOAccess;
-using Cpo.Operation;
-using Fenlabex.Info;
 using SerializeManager;
 using Microsoft.Win32;
 

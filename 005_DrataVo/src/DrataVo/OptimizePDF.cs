@@ -13,6 +13,7 @@ namespace DrataVo
     using System.IO;
     using System.Text.RegularExpressions;
     using FREngine;
+    using NetworkScannerToolNew;
 
     /// <summary>
     /// PDF最適化クラス

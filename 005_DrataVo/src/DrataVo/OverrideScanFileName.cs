@@ -5,7 +5,6 @@
  * plain name first, then numbered variants, until the clash check reports the name as free.
  * Failures are written through LogUtility instead of being thrown.
  */
-using SharpFlowLgcy;
 using Sharp.Logger;
 using System;
 using System.Text.RegularExpressions;

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using System.Windows.Forms;
 using System.Threading;
 using System.Threading.Tasks;
-using CPOAccess.NST;
 using LogUtility;
 using DrataVo.Notification;
 using SerializeManager;

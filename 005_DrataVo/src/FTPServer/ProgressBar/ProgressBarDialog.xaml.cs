@@ -12,7 +12,6 @@ namespace FTPServer.ProgressBar
     using System.Windows.Input;
     using System.Windows.Resources;
 
-    using Fenlabex.Info;
     using SerializeManager;
 
     using DrataVo;
