@@ -222,6 +222,10 @@ namespace DrataVo
                         }
                     }
                     Flow flow = nstData.Flows.Items.FirstOrDefault(item => string.Equals(item.ID, strFlowId, StringComparison.OrdinalIgnoreCase));
+                    if (flow == null)
+                    {
+                        return false;
+                    }
                     if (flow != null)
                     {
                         threadParam._bMoveToFolder = flow.MoveToFolder.Enabled;
@@ -1006,7 +1010,7 @@ namespace DrataVo
             try
             {
                 string strScanfileXmlPath = FileHelper.GetNstAppDataPath(_appVersion, NstscanfileDetailsXmlFile, true);
-                ScanFileDetails nstScanfileDetails = XmlHelper.DeserializeFromFileWithIPSyncObj(strScanfileXmlPath, typeof(ScanFileDetails)) as ScanFileDetails;
+                ScanFileDetails nstScanfileDetails = XmlHelper.DeserializeFromFileWithIPSyncObj(strScanfileXmlPath, typeof(ScanFileDetails)) as ScanFileDetails ?? new ScanFileDetails();
                 NstConfigEntry nstConfigEntry = XmlHelper.DeserializeFromFileWithIPSyncObj(FileHelper.GetNstAppDataPath(_appVersion, NstconfigXmlFile, true), typeof(NstConfigEntry)) as NstConfigEntry;
                 if (nstConfigEntry != null)
                 {
@@ -1298,36 +1302,14 @@ namespace DrataVo
                 {
                     if (doNotify)
                     {
-                        ScanJobNotificationWindow scanWind = new ScanJobNotificationWindow(true)
-                        {
-                            Topmost = true
-                        };
-
-                        scanWind.SetDestinationPath(_strProcessedScanFile);
-                        scanWind.SetMessageForDialog(String.Format(DrataVo.Localization.Resources.Received_Scan_Job, strScannerAddress));
-                        scanWind.Closed += (s, e) =>
-                        {
-                            Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
-                        };
-                        scanWind.Show(); // The blocking window
-                        Dispatcher.Run();
+                        ShowScanJobNotification();
                     }
                 }
                 else 
                 {
                     if (!File.Exists(strScannedImageFileName))
                     {
-                        ScanJobNotificationWindow scanWind = new ScanJobNotificationWindow(false)
-                        {
-                            Topmost = true
-                        };
-                        scanWind.SetMessageForDialog(String.Format(DrataVo.Localization.Resources.ScannedFile_UploadedTo_CPOServer, strScannerAddress));
-                        scanWind.Closed += (s, e) =>
-                        {
-                            Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
-                        };
-                        scanWind.Show(); // The blocking window
-                        Dispatcher.Run();
+                        ShowCPOUploadNotification();
                     }
                 }
 
@@ -1340,6 +1322,38 @@ namespace DrataVo
             }
 
             return true;
+        }
+
+        private void ShowScanJobNotification()
+        {
+            ScanJobNotificationWindow scanWind = new ScanJobNotificationWindow(true)
+            {
+                Topmost = true
+            };
+
+            scanWind.SetDestinationPath(_strProcessedScanFile);
+            scanWind.SetMessageForDialog(String.Format(DrataVo.Localization.Resources.Received_Scan_Job, strScannerAddress));
+            scanWind.Closed += (s, e) =>
+            {
+                Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
+            };
+            scanWind.Show(); // The blocking window
+            Dispatcher.Run();
+        }
+
+        private void ShowCPOUploadNotification()
+        {
+            ScanJobNotificationWindow scanWind = new ScanJobNotificationWindow(false)
+            {
+                Topmost = true
+            };
+            scanWind.SetMessageForDialog(String.Format(DrataVo.Localization.Resources.ScannedFile_UploadedTo_CPOServer, strScannerAddress));
+            scanWind.Closed += (s, e) =>
+            {
+                Dispatcher.CurrentDispatcher.BeginInvokeShutdown(DispatcherPriority.Background);
+            };
+            scanWind.Show(); // The blocking window
+            Dispatcher.Run();
         }
 
         public void OpenOutlookApplicationWithAttachment(string ScannedImageFileName)
@@ -1378,11 +1392,15 @@ namespace DrataVo
                     //comexception handle if attached file is open opening outlook throws exception
                     if (ex.HResult == -2147467259)
                     {
-                        System.Windows.MessageBox.Show(@ex.Message, @ex.Source, MessageBoxButton.OK, MessageBoxImage.Warning);
+                        ShowOutlookWarning(ex);
                     }
                     LogUtility.Logger.WriteLog(ex.Message, "OpenOutlookApplicationWithAttachment()");
                 }
             }
+        }
+        private void ShowOutlookWarning(Exception ex)
+        {
+            System.Windows.MessageBox.Show(@ex.Message, @ex.Source, MessageBoxButton.OK, MessageBoxImage.Warning);
         }
         //not checking the running instace or not
         public bool IsOutlookInstalled()

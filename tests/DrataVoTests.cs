@@ -1,0 +1,119 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using DrataVo;
+using SerializeManager;
+using Xunit;
+
+namespace NetworkScannerTool.Tests
+{
+    public class DrataVoTests : IDisposable
+    {
+        const string FlowId = "{3F2504E0-4F89-11D3-9A0C-0305E82C3301}";
+        readonly string home = Path.Combine(Path.GetTempPath(), "nst-dv-" + Guid.NewGuid().ToString("N"));
+        readonly string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        string Target => Path.Combine(home, "target");
+
+        public DrataVoTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(home, ".local"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+            if (Directory.Exists(home)) Directory.Delete(home, true);
+        }
+
+        void WriteSettings(Action<Flow> setUp = null)
+        {
+            var nst = new NSTData();
+            nst.Profiles.Add(new Profile { Name = "Office", Flow = FlowId });
+            var flow = new Flow { ID = FlowId };
+            flow.MoveToFolder.Enabled = true;
+            flow.MoveToFolder.TargetPath = Target;
+            setUp?.Invoke(flow);
+            nst.Flows.Add(flow);
+            XmlHelper.SerializeToFileWithIPSyncObj(nst, FileHelper.GetNstAppDataPath("2.0.10", "NSTData.xml", true));
+            var entry = new NstConfigEntry();
+            entry.nstConfig.ScanNotifier.DisplayLimitInDays = 30;
+            XmlHelper.SerializeToFileWithIPSyncObj(entry, FileHelper.GetNstAppDataPath("2.0.10", "NstConfig.xml", true));
+        }
+
+        static string Receive(string name)
+        {
+            string scan = Path.Combine(FileHelper.GetFTPRootPath("", "", true), name);
+            File.WriteAllText(scan, "%PDF-1.4 " + name);
+            return scan;
+        }
+
+        static bool Execute(string scan, string flowId, bool keepCopy = false)
+        {
+            return new SharpFlowLgcy().Execute(scan, string.Empty, flowId, keepCopy, "127.0.0.1", null).Result;
+        }
+
+        [Fact]
+        public void MoveFlowPutsScanInDateSubFolderRecordsItAndKeepsCopyWhenAsked()
+        {
+            WriteSettings(flow => { flow.MoveToFolder.CreateSubFolder = true; flow.MoveToFolder.SubFolderRule = "Y/M/D"; });
+            string scan = Receive("a.pdf"), kept = Receive("b.pdf");
+            string dest = Path.Combine(Target, DateTime.Now.ToString("yyyy-MM-dd"), "a.pdf");
+
+            Assert.True(Execute(scan, FlowId));
+            Assert.True(Execute(kept, FlowId, true));
+
+            Assert.True(File.Exists(dest));
+            Assert.False(File.Exists(scan));
+            Assert.True(File.Exists(kept));
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(dest), "b.pdf")));
+            var doc = new XmlDocument();
+            doc.Load(FileHelper.GetNstAppDataPath("2.0.10", "ScanFileDetails.xml", true));
+            Assert.Equal(dest, doc.SelectSingleNode("ScanFileDetails/Users/User/Files/File/@Name").Value);
+        }
+
+        [Fact]
+        public void NameOverrideRenamesScanAndNextScanGetsNextFreeName()
+        {
+            WriteSettings(flow =>
+            {
+                flow.OverrdScanfileName.Enabled = true;
+                flow.OverrdScanfileName.CustomPrefix.Enabled = true;
+                flow.OverrdScanfileName.CustomPrefix.Value = "Scan";
+            });
+
+            Assert.True(Execute(Receive("a.pdf"), FlowId));
+            Assert.True(Execute(Receive("a.pdf"), FlowId));
+
+            Assert.Equal(new[] { "Scan(2).pdf", "Scan.pdf" }, Directory.GetFiles(Target).Select(Path.GetFileName).OrderBy(n => n).ToArray());
+        }
+
+        [Fact]
+        public void UnknownFlowReturnsFalseAndMovesNothing()
+        {
+            WriteSettings();
+            string scan = Receive("a.pdf");
+
+            Assert.False(Execute(scan, "{00000000-0000-0000-0000-000000000000}"));
+
+            Assert.True(File.Exists(scan));
+            Assert.False(Directory.Exists(Target));
+        }
+
+        [Fact]
+        public void ZipRoundTripKeepsJapaneseFileNames()
+        {
+            string source = Path.Combine(home, "src"), zip = Path.Combine(home, "a.zip"), output = Path.Combine(home, "out");
+            Directory.CreateDirectory(source);
+            File.WriteAllText(Path.Combine(source, "スキャン文書.txt"), "x");
+            var service = new FileCompressionService();
+
+            Assert.True(service.Compression(source, zip));
+            Assert.True(service.UnCompression(zip, output));
+
+            Assert.Equal("x", File.ReadAllText(Path.Combine(output, "スキャン文書.txt")));
+        }
+    }
+}
