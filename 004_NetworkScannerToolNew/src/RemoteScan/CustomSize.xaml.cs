@@ -1029,7 +1029,7 @@ namespace NetworkScannerToolNew.RemoteScan
             // it is only logged, and the caller still returns false.
             try
             {
-                MessageWindow.Show(errorMsg, Localization.Resources.DisplayNST, NetworkScannerToolNew.MessageWindowButton.OK, NetworkScannerToolNew.MessageWindowImage.None, false, "", "", "", WindowStartupLocation.CenterOwner, true, 0, 0);
+                MessageWindow.Show(errorMsg, Localization.Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.None, false, "", "", "", WindowStartupLocation.CenterOwner, true, 0, 0);
 
             }
             catch (Exception ex)

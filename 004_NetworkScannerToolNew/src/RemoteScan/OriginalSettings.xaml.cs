@@ -24,7 +24,6 @@ using System.Windows.Threading;
 using NetworkScannerToolNew.Localization;
 using System.Security.Cryptography;
 using RemoteScan.ScanSettings;
-using RemoteScan.Shared;
 
 
 namespace NetworkScannerToolNew.RemoteScan
