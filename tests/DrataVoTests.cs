@@ -31,7 +31,7 @@ namespace NetworkScannerTool.Tests
         void WriteSettings(Action<Flow> setUp = null)
         {
             var nst = new NSTData();
-            nst.Profiles.Add(new Profile { Name = "Office", Flow = FlowId });
+            nst.Profiles.Add(new Profile { Name = "Office", Flow = FlowId, DefaultProfile = true });
             var flow = new Flow { ID = FlowId };
             flow.MoveToFolder.Enabled = true;
             flow.MoveToFolder.TargetPath = Target;
@@ -72,6 +72,8 @@ namespace NetworkScannerTool.Tests
             var doc = new XmlDocument();
             doc.Load(FileHelper.GetNstAppDataPath("2.0.10", "ScanFileDetails.xml", true));
             Assert.Equal(dest, doc.SelectSingleNode("ScanFileDetails/Users/User/Files/File/@Name").Value);
+            doc.Load(FileHelper.GetNstAppDataPath("2.0.10", "DefProfileScanFileDetails.xml", true));
+            Assert.Equal(dest, doc.SelectSingleNode("//ScanProfile[Name='Office']/scandestinations/ScanDestination[Path='" + Target + "']/Files[@subFolder='" + DateTime.Now.ToString("yyyy-MM-dd") + "']/File/@Name").Value);
         }
 
         [Fact]
