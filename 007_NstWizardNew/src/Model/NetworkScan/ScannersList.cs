@@ -145,7 +145,7 @@ namespace NstWizardNew.Model.NetworkScan
             }
             catch (Exception ex)
             {
-                ProfileOperations.LogUtility.Logger.WriteLog(ex.Message, "AutoDiscovery");
+                LogUtility.Logger.WriteLog(ex.Message, "AutoDiscovery");
             }
         }
 

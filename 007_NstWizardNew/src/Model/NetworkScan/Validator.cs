@@ -412,14 +412,7 @@ namespace NstWizardNew.Model.NetworkScan
                     string prevUserName = _proxyServerInfo.ProxyUserName;
                     string prevPassword = _proxyServerInfo.ProxyPassword;
 
-                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
-                    {
-                        Tuple<string, string, bool> proxyDialogTuple = GenUtilsInternal.GetProxyCredentialsFromUser(null);
-
-                        _proxyServerInfo.ProxyUserName = proxyDialogTuple.Item1;
-                        _proxyServerInfo.ProxyPassword = proxyDialogTuple.Item2;
-                        IsProxyDialogCancelClicked = proxyDialogTuple.Item3;
-                    }));
+                    AskProxyCredentials();
 
                     scannerFeatures = await ValidateIsMfpifDeviceIP(deviceIP, true);
 
@@ -436,24 +429,7 @@ namespace NstWizardNew.Model.NetworkScan
                 {
                     if (prevRetryCount >= maxProxyRetryCount || IsProxyDialogCancelClicked)
                     {
-                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
-                        {
-                            //First time show the error message.
-                            MessageWindow msgWindow = new MessageWindow(Resources.ProxyErrorText, Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Error)
-                            {
-                                MessageTxtBlk =
-                                                {
-                                                  Margin = new System.Windows.Thickness(15,0,0,0)
-                                                },
-
-                                Width = 350,
-                                Height = 150
-                            };
-                            msgWindow.ShowDialog();
-                            IsProxyFailedMessageDisplayed = true;
-                            _proxyServerInfo.ProxyAuthValid = false;
-                            isProxyAuthFailed = true;
-                        }));
+                        ShowProxyErrorMessage();
                     }
                 }
                 #endregion ProxyAuthCheck
@@ -491,6 +467,40 @@ namespace NstWizardNew.Model.NetworkScan
                 LogUtility.Logger.WriteLog(ex.Message, "GetScannerFeatures");
             }
             return scannerFeatures;
+        }
+
+        private void AskProxyCredentials()
+        {
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            {
+                Tuple<string, string, bool> proxyDialogTuple = GenUtilsInternal.GetProxyCredentialsFromUser(null);
+
+                _proxyServerInfo.ProxyUserName = proxyDialogTuple.Item1;
+                _proxyServerInfo.ProxyPassword = proxyDialogTuple.Item2;
+                IsProxyDialogCancelClicked = proxyDialogTuple.Item3;
+            }));
+        }
+
+        private void ShowProxyErrorMessage()
+        {
+            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            {
+                //First time show the error message.
+                MessageWindow msgWindow = new MessageWindow(Resources.ProxyErrorText, Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Error)
+                {
+                    MessageTxtBlk =
+                                    {
+                                      Margin = new System.Windows.Thickness(15,0,0,0)
+                                    },
+
+                    Width = 350,
+                    Height = 150
+                };
+                msgWindow.ShowDialog();
+                IsProxyFailedMessageDisplayed = true;
+                _proxyServerInfo.ProxyAuthValid = false;
+                isProxyAuthFailed = true;
+            }));
         }
 
         //The below function is used to differentiate the legacy copiers in discovery list 

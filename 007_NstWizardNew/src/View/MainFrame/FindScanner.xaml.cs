@@ -200,7 +200,7 @@ namespace NstWizardNew.View.MainFrame
         public async Task<Tuple<SerializeManager.Scanner, string, XmlDocument>> DoValidateOperation(string IPAddressOrName, bool _isHostName,SerializeManager.Scanner scanner)
         {
             Validator validatorObj = new Validator();
-            PingIcmp pingIcmp = new PingIcmp();
+            ProfileOperations.PingIcmp pingIcmp = new ProfileOperations.PingIcmp();
             MFPValidatorMsgWindow _validatorMessage = new MFPValidatorMsgWindow();
             string strNotConnectedMsg = string.Empty;
             string IPAddress = IPAddressOrName;

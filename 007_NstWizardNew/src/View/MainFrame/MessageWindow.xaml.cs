@@ -130,8 +130,8 @@ namespace NstWizardNew.View.MainFrame
             try
             {
                 mw.ShowActivated = true;
-                if (App.Current.MainWindow.IsActive == true)
-                    mw.Owner = App.Current.MainWindow as MainWindow;
+                if (Application.Current.MainWindow.IsActive == true)
+                    mw.Owner = Application.Current.MainWindow as MainWindow;
 
                 mw.ShowDialog();
 

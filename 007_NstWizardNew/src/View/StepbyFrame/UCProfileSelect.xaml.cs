@@ -185,7 +185,7 @@ namespace NstWizardNew.View.StepbyFrame
 
                 if (!string.IsNullOrEmpty(Initial) && !char.IsLetter(Convert.ToChar(Initial)))
                 {
-                    NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidInitialMsg, Localization.Resources.NSTSetupTitle, NstWizardNew.View.MainFrame.MessageWindowButton.OK, NstWizardNew.View.MainFrame.MessageWindowImage.Exclamation);
+                    NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidInitialMsg, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Exclamation);
                     _main.BtnNext.IsEnabled = false;
                     this.CheckEnableNext();
                     return false;
@@ -201,7 +201,7 @@ namespace NstWizardNew.View.StepbyFrame
                 {
                     if (_main._observableProfileList.FirstOrDefault(item => item.Name == profileName) != null)
                     {
-                        NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.ProfileNameAlreadyExistText, Localization.Resources.NSTSetupTitle, MainFrame.MessageWindowButton.OK, MainFrame.MessageWindowImage.Error);
+                        NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.ProfileNameAlreadyExistText, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Error);
                         return true;
                     }
                     AddToDirtyProfileList(profileName, ProfileOrCopierUserAction.New);
@@ -375,7 +375,7 @@ namespace NstWizardNew.View.StepbyFrame
 
         public void AddToDirtyProfileList(string ProfileName, ProfileOrCopierUserAction UserAction)
         {
-            NSTData _nstData = XmlHelper.DeserializeFromFileWithIPSyncObj(NstWizardNew.View.App.NSTDataXML, typeof(NSTData)) as NSTData;
+            NSTData _nstData = XmlHelper.DeserializeFromFileWithIPSyncObj(NstWizardNew.App.NSTDataXML, typeof(NSTData)) as NSTData;
 
             if (!App.DirtyProfilesList.Exists(item => item.ProfileName == ProfileName))
             {
@@ -627,7 +627,7 @@ namespace NstWizardNew.View.StepbyFrame
         {
             string _hostname = string.Empty;
 
-            var _scannerList = (XmlHelper.DeserializeFromFileWithIPSyncObj(NstWizardNew.View.App.NSTDataXML, typeof(NSTData)) as NSTData).ScannerData;
+            var _scannerList = (XmlHelper.DeserializeFromFileWithIPSyncObj(NstWizardNew.App.NSTDataXML, typeof(NSTData)) as NSTData).ScannerData;
 
             var hostName = ProfileOperations.ProfileData.GetHostIpAddress();
 
@@ -693,7 +693,7 @@ namespace NstWizardNew.View.StepbyFrame
         {
             string primaryDns = string.Empty;
             string secondaryDns = string.Empty;
-            var _scannerList = (XmlHelper.DeserializeFromFileWithIPSyncObj(NstWizardNew.View.App.NSTDataXML, typeof(NSTData)) as NSTData).ScannerData;
+            var _scannerList = (XmlHelper.DeserializeFromFileWithIPSyncObj(NstWizardNew.App.NSTDataXML, typeof(NSTData)) as NSTData).ScannerData;
 
             var _scanner = _scannerList.Items.FirstOrDefault(item => item.IPAddress == sIpAddress);
             {
@@ -853,7 +853,7 @@ namespace NstWizardNew.View.StepbyFrame
                     if (!isErrorMessageDisplaying)
                     {
                         isErrorMessageDisplaying = true;
-                        NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidPrefix, Localization.Resources.NSTSetupTitle, NstWizardNew.View.MainFrame.MessageWindowButton.OK, NstWizardNew.View.MainFrame.MessageWindowImage.Exclamation);
+                        NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidPrefix, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Exclamation);
                         Tb.SelectionStart = ((temSelection == 0) ? temSelection : (temSelection - 1));
                         isErrorMessageDisplaying = false;
                     }
@@ -878,7 +878,7 @@ namespace NstWizardNew.View.StepbyFrame
                     if (!isErrorMessageDisplaying)
                     {
                         isErrorMessageDisplaying = true;
-                        NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.PrefixBlankMsg, Localization.Resources.NSTSetupTitle, NstWizardNew.View.MainFrame.MessageWindowButton.OK, NstWizardNew.View.MainFrame.MessageWindowImage.Exclamation);
+                        NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.PrefixBlankMsg, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Exclamation);
                         isErrorMessageDisplaying = false;
                     }
                 }));
@@ -1043,7 +1043,7 @@ namespace NstWizardNew.View.StepbyFrame
                         if (!isErrorMessageDisplaying)
                         {
                             isErrorMessageDisplaying = true;
-                            NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidInitialMsg, Localization.Resources.NSTSetupTitle, NstWizardNew.View.MainFrame.MessageWindowButton.OK, NstWizardNew.View.MainFrame.MessageWindowImage.Exclamation);
+                            NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidInitialMsg, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Exclamation);
 
                             TxtInitial.SelectionStart = ((temSelection == 0) ? temSelection : (temSelection - 1));
                             isErrorMessageDisplaying = false;
@@ -1129,7 +1129,7 @@ namespace NstWizardNew.View.StepbyFrame
                         if (!isErrorMessageDisplaying)
                         {
                             isErrorMessageDisplaying = true;
-                            NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidPrefix, Localization.Resources.NSTSetupTitle, NstWizardNew.View.MainFrame.MessageWindowButton.OK, NstWizardNew.View.MainFrame.MessageWindowImage.Exclamation);
+                            NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.InvalidPrefix, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Exclamation);
                             TxtPrefix.SelectionStart = ((temSelection == 0) ? temSelection : (temSelection - 1));
                             isErrorMessageDisplaying = false;
                         }
@@ -1150,7 +1150,7 @@ namespace NstWizardNew.View.StepbyFrame
                         if (!isErrorMessageDisplaying)
                         {
                             isErrorMessageDisplaying = true;
-                            NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.PrefixBlankMsg, Localization.Resources.NSTSetupTitle, NstWizardNew.View.MainFrame.MessageWindowButton.OK, NstWizardNew.View.MainFrame.MessageWindowImage.Exclamation);
+                            NstWizardNew.View.MainFrame.MessageWindow.Show(Localization.Resources.PrefixBlankMsg, Localization.Resources.NSTSetupTitle, MessageWindowButton.OK, MessageWindowImage.Exclamation);
                             isErrorMessageDisplaying = false;
                         }
                     }));

@@ -13,13 +13,11 @@ using SerializeManager;
 using LogUtility;
 using ProfileOperations;
 using System.Windows.Input;
-using static NstWizardNew.Resources.SortableListColumn;
 using System.Windows.Threading;
 using System.Threading.Tasks;
 using static NstWizardNew.MainWindow;
 using System.Xml.Serialization;
 using System.Net.NetworkInformation;
-using NstWizardNew.Model.RegistryUpdate;
 
 namespace NstWizardNew.View.StepbyFrame
 {
