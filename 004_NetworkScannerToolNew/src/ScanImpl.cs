@@ -169,6 +169,7 @@ namespace NetworkScannerToolNew
             try
             {
                 Encoding enc;
+                Array.Resize(ref bytes, sizeread);
                 try
                 {
                     enc = EncodingTools.DetectInputCodepage(bytes); 
@@ -202,7 +203,13 @@ namespace NetworkScannerToolNew
             {
                 int sizeread;
                 Byte[] recBytes = new Byte[socket.ReceiveBufferSize];
-                sizeread = socket.Receive(recBytes, 0, socket.Available, SocketFlags.None);
+                sizeread = socket.Receive(recBytes, 0, recBytes.Length, SocketFlags.None);
+                if (sizeread == 0)
+                {
+                    socket.Dispose();
+                    FTPstaus = status.stopped;
+                    return;
+                }
              
                 string strargs = string.Empty;
                 strargs = ConvertBytesToString(recBytes, sizeread);
