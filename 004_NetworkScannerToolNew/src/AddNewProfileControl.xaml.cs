@@ -16,12 +16,9 @@ using NetworkScannerToolNew.Localization;
 using System.Windows;
 using System.Security.Cryptography;
 using System.Text;
-using Sharp.CAP.Service.Cloud.Util;
 using System.Security.Principal;
 using System.Security.AccessControl;
-using Sharp.CAP.Service.Cloud;
 using System.Windows.Input;
-using SHARP_BRIDGE;
 using System.Windows.Interop;
 
 

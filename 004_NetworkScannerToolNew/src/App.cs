@@ -12,7 +12,6 @@ using System.Diagnostics;
 using AnalyticsLogger;
 using LogUtility;
 using NetworkScannerToolNew.PInvoke_Native;
-using TwainWorkingThreads;
 using FirewallUnblockUtility;
 using System.Threading;
 using System.Globalization;
@@ -181,7 +180,7 @@ namespace NetworkScannerToolNew
                 if (args[1].Contains("uninstall"))
                 {
                     ApplicationMode = "cmd";
-                    string input = Convert.ToString(args[0]);
+                    string input = Convert.ToString(args[1]);
                     DoUninstall(input);
                 }
             }

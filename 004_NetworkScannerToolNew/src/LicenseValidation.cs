@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using NetworkScannerToolNew.Localization;
 using NetworkScannerToolNew.SharpdeskLicense.Auth;
 using NetworkScannerToolNew.SharpdeskLicense.Auth.Localization;
-using NetworkScannerToolNew.SharpdeskLicense.Auth.Resource.ResourceFile;
 
 using System;
 using System.IO;

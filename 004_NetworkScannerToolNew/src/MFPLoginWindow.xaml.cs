@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using ImageConverter;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 

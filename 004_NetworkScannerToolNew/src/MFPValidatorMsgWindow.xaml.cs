@@ -1,4 +1,3 @@
-using Sharp.RemoteScan;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,6 @@ using LogUtility;
 using NetworkScannerToolNew.Localization;
 using NetworkScannerToolNew.SharpdeskLicense.Auth;
 using NetworkScannerToolNew.SharpdeskLicense.Auth.Localization;
-using NetworkScannerToolNew.SharpdeskLicense.Auth.Resource.ResourceFile;
 
 using System;
 using System.Windows;

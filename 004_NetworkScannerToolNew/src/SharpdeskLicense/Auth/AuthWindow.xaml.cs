@@ -1,5 +1,4 @@
 using SharpdeskLicenseAuth;
-using GoogleAnalyticsLogger;
 using Microsoft.Win32;
 using static global::SharpdeskLicenseAuth.SharpdeskLicenseAuth;
 using System;
