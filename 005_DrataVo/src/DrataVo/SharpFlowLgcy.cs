@@ -1487,6 +1487,10 @@ namespace DrataVo
                 LogUtility.Logger.WriteLog(ex.Message, "ProcessThreadScannedFile()");
                 return;
             }
+            finally
+            {
+                autoRTEventProcessScan.Set();
+            }
             return;
         }
     }
