@@ -10,7 +10,7 @@ namespace NetworkScannerTool.Tests
 {
     public class DrataVoTests : IDisposable
     {
-        const string FlowId = "{3F2504E0-4F89-11D3-9A0C-0305E82C3301}";
+        const string FlowId = "3F2504E0-4F89-11D3-9A0C-0305E82C3301";
         readonly string home = Path.Combine(Path.GetTempPath(), "nst-dv-" + Guid.NewGuid().ToString("N"));
         readonly string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         string Target => Path.Combine(home, "target");
@@ -98,7 +98,7 @@ namespace NetworkScannerTool.Tests
             WriteSettings();
             string scan = Receive("a.pdf");
 
-            Assert.False(Execute(scan, "{00000000-0000-0000-0000-000000000000}"));
+            Assert.False(Execute(scan, "00000000-0000-0000-0000-000000000000"));
 
             Assert.True(File.Exists(scan));
             Assert.False(Directory.Exists(Target));
