@@ -1,5 +1,5 @@
 // Stands in for the Outlook interop assembly (Microsoft.Office.Interop.Outlook), which is not
-// served: the members DrataVo's e-mail step calls. The mail it builds is kept in memory only.
+// served: the members DrataVo's e-mail step calls. The mail it builds is kept in memory and not shown.
 using System.Collections.Generic;
 
 namespace Microsoft.Office.Interop.Outlook
@@ -34,19 +34,15 @@ namespace Microsoft.Office.Interop.Outlook
         public string Subject { get; set; }
         public Attachments Attachments { get; private set; }
         public Inspector GetInspector { get; private set; }
-        public bool Displayed { get; private set; }
 
         public void Display(object Modal)
         {
-            Displayed = true;
         }
     }
 
     public class Attachments
     {
         private readonly List<object> items = new List<object>();
-
-        public int Count { get { return items.Count; } }
 
         public object Add(object Source, object Type, object Position, object DisplayName)
         {
