@@ -150,6 +150,32 @@ namespace NetworkScannerToolNew
         }
 
         /// <summary>
+        /// When a remote scan ends (IsRemoteScanMFP turns false): lists the received files for preview
+        /// and Save / Save As, or, with none, gives the scan controls back.
+        /// </summary>
+        private void ShowRemoteScanResult()
+        {
+            EndAnimation();
+            ResetScanFileList();
+            foreach (string file in App.ReceivedFiles)
+            {
+                UCScanFile item = new UCScanFile(file);
+                item.MouseDoubleClick += UcScanCtrl_MouseDoubleClick;
+                ScanFileCtrl.Children.Add(item);
+            }
+            bool received = App.ReceivedFiles.Count > 0;
+            ScanFileCtrl.Visibility = Visibility.Visible;
+            RemoteScanCtrl.Visibility = Visibility.Collapsed;
+            RSSaveOptionsPanel.Visibility = received ? Visibility.Visible : Visibility.Collapsed;
+            ExecuteScanButton.Visibility = received ? Visibility.Collapsed : Visibility.Visible;
+            ExecuteScanButton.IsEnabled = true;
+            ExecuteScanButton.Opacity = 1;
+            UCScanChoose.IsEnabled = !received;
+            UCScanChoose.Opacity = received ? 0.5 : 1;
+            EnableRemoteScanOptions(!received);
+        }
+
+        /// <summary>
         /// Empties the received-file list, its title and the page thumbnails (App.ReceivedFiles stays).
         /// </summary>
         private void ResetScanFileList()
