@@ -84,6 +84,8 @@ namespace NetworkScannerToolNew
                     _isRemoteScanExecuted = true;
                     IsRemoteScanMFP = true;
                     EnableRemoteScanOptions(false);
+                    UCScanChoose.IsEnabled = ExecuteScanButton.IsEnabled = false;
+                    UCScanChoose.Opacity = ExecuteScanButton.Opacity = 0.5;
                     BeginAnimation();
                     return;
                 }
