@@ -1472,7 +1472,16 @@ namespace DrataVo
                     
                     string strSourceFile = origFileName;
 
-                    File.Move(strSourceFile, RenameTmpFilePath);
+                    if (lpThreadParam._MoveToFolder.bKeepCopy)
+                    {
+                        // the original stays where it was received, so the working copy is moved on
+                        File.Copy(strSourceFile, RenameTmpFilePath);
+                        lpThreadParam._MoveToFolder.bKeepCopy = false;
+                    }
+                    else
+                    {
+                        File.Move(strSourceFile, RenameTmpFilePath);
+                    }
 
                     origFileName = RenameTmpFilePath;
                     bTmpFileOption = true;
