@@ -102,7 +102,7 @@ namespace NetworkScannerToolNew
         /// <param name="user">User Name</param>
         /// <param name="pass">Password</param>
         /// <returns>True or False for Valid and Invalid Path.</returns>
-        private async Task<Tuple<bool, string, string>> ValidateMonitorTargetPath(string targetPath, string user, string pass)
+        internal async Task<Tuple<bool, string, string>> ValidateMonitorTargetPath(string targetPath, string user, string pass)
         {
             // The failure result of false with an empty user and password, also returned when the
             // text is blank.

@@ -1,17 +1,8 @@
 using AnalyticsLogger;
-using BatteryNotificationHelper;
-using EncodingTools;
-using FirewallUnblock;
 using FirewallUnblockUtility;
-using GoogleAnalyticsLogger;
 using NetworkScannerToolNew.Localization;
-using NumberImageViewbox.Domain;
-using PowerChecker;
-using Profile;
 using ProfileOperations;
-using SDOcrLib;
 using SerializeManager;
-using Sharp.RemoteScan;
 using Sharp.SerializeManager;
 using SharpdeskLicenseAuth;
 using System;
@@ -36,7 +27,6 @@ using Application = System.Windows.Application;
 using Button = System.Windows.Controls.Button;
 using Clipboard = System.Windows.Clipboard;
 using ContextMenu = System.Windows.Controls.ContextMenu;
-using ControlZoomPan;
 using DataGrid = System.Windows.Controls.DataGrid;
 using DragDropEffects = System.Windows.DragDropEffects;
 using DragEventArgs = System.Windows.DragEventArgs;
@@ -44,16 +34,11 @@ using Image = System.Windows.Controls.Image;
 using ListBox = System.Windows.Controls.ListBox;
 using MenuItem = System.Windows.Controls.MenuItem;
 using MessageBox = System.Windows.MessageBox;
-using NotifyIconLib;
 using Point = System.Windows.Point;
 using SaveFileDialog = Microsoft.Win32.SaveFileDialog;
-using ScannerOptions;
 using System.Windows.Forms;
-using static NetworkScannerToolNew.ScanningCtrl;
 using FontFamily = System.Windows.Media.FontFamily;
-using IImage = Sharp.SerializeManager.IImage;
 using ListViewItem = System.Windows.Controls.ListViewItem;
-using NetworkScannerTool.ConvertTiff;
 
 namespace NetworkScannerToolNew
 {

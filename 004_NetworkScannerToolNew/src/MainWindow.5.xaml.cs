@@ -18,12 +18,10 @@ namespace NetworkScannerToolNew
     using NetworkScannerToolNew.Localization;
     using NetworkScannerToolNew.Model;
     using NetworkScannerToolNew.RemoteScan;
-    using Ocr;
     using SerializeManager;
     using global::RemoteScan.ScanSettings;
     using Microsoft.Win32;
     using RemoteScan;
-    using Sharpdesk.RemoteScan;
     #endregion
 
     /// <summary>

@@ -872,7 +872,7 @@ namespace NetworkScannerToolNew
         {
             try
             {
-                MessageWindowResult result = MessageWindow.Show(Localization.Resources.ConfirmDeleteImgText, Localization.Resources.DisplayNST, MessageWindowButton.YesNo);
+                MessageWindowResult result = MessageWindow.Show(Localization.Resources.ConfirmDeleteImgText, Localization.Resources.DisplayNST, MessageWindowButton.YesNo, MessageWindowImage.Question);
 
                 if (result == MessageWindowResult.Yes)
                 {

@@ -7,13 +7,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using SerializeManager;
-using Sharp.RFU;
 using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Mfpngbh;
 using ProfileOperations;
-using ScrollToNotification;
 
 namespace NetworkScannerToolNew
 {
@@ -27,7 +25,7 @@ namespace NetworkScannerToolNew
         {
             try
             {   
-                MessageWindowResult result = MessageWindow.Show(Localization.Resources.ConfirmDeleteImgTextExit, Localization.Resources.DisplayNST, MessageWindowButton.YesNoCancel);
+                MessageWindowResult result = MessageWindow.Show(Localization.Resources.ConfirmDeleteImgTextExit, Localization.Resources.DisplayNST, MessageWindowButton.YesNoCancel, MessageWindowImage.Question);
                 if (result == MessageWindowResult.Yes)
                 {
                     _isRemoteScanExecuted = false;

@@ -1,10 +1,8 @@
-using ExceptionManagerNameSpace;
 using FirewallUnblockUtility;
-using GoogleAnalyticsLayer;
+using FTPServer.ProgressBar;
 using NetworkScannerToolNew.RemoteScan;
 using NetworkScannerToolNew.ScannerCommunicationUI;
 using ProfileOperations;
-using RemoteScan.ScanOperations;
 using RemoteScan.ScanSettings;
 using Sharp.Logger;
 using SerializeManager;
