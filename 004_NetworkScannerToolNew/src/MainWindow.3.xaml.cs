@@ -624,7 +624,7 @@ namespace NetworkScannerToolNew
 
             _profileName = profileName;
 
-            _opCode = ProfileOpCode.ADD;
+            _opCode = ProfileOpCode.Add;
 
             if (string.IsNullOrEmpty(profileName))
             {

@@ -19,6 +19,7 @@ namespace NetworkScannerToolNew
     using NetworkScannerToolNew.Model;
     using NetworkScannerToolNew.RemoteScan;
     using SerializeManager;
+    using ProfileOperations;
     using global::RemoteScan.ScanSettings;
     using Microsoft.Win32;
     using RemoteScan;

@@ -1,4 +1,6 @@
 using Mfpngbh;
+using NstWizardNew.Model.NetworkScan;
+using ProfileOperations;
 using SerializeManager;
 using System;
 using System.Collections.Generic;

@@ -11,6 +11,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Mfpngbh;
+using NstWizardNew.Model.NetworkScan;
 using ProfileOperations;
 
 namespace NetworkScannerToolNew

@@ -619,7 +619,6 @@ namespace NetworkScannerToolNew
                     AddNewProfileCtrl.MoveFileToFolderChkBox.IsChecked = _moveToFolder.Enabled;
                     SendToFolderControl.SaveInTxtBox.Text = _moveToFolder.TargetPath;
                 }
-                AddNewProfileCtrl.RecentReceivedChkBX.IsChecked = selected.RecentReceived;
                 ProfileOption_Changed(sender);
             }
             catch (Exception ex)
@@ -664,7 +663,6 @@ namespace NetworkScannerToolNew
 
                 profile.Initial = AddNewProfileCtrl.InitialTxtBox.Text.Trim();
                 profile.Description = AddNewProfileCtrl.DescriptionTxtBox.Text.Trim();
-                profile.RecentReceived = AddNewProfileCtrl.RecentReceivedChkBX.IsChecked == true;
                 flow.EnhanceImage = _enhanceImage;
                 flow.LaunchPgm = _launchPgm;
                 flow.Ocr = _ocr;
@@ -1194,15 +1192,22 @@ namespace NetworkScannerToolNew
         {
             dialog.Owner = this;
             dialog.ShowDialog();
-            SaveScanSettingsToXmlFile(true);
         }
 
         private void ResetSettings_Click(object sender, RoutedEventArgs e)
         {
             if (MessageWindow.Show(Localization.Resources.ResetSettingsText, Localization.Resources.DisplayNST, MessageWindowButton.YesNo, MessageWindowImage.Question) == MessageWindowResult.Yes)
             {
-                global::RemoteScan.ScanSettings.RemoteScanSession.GetInstance().ResetToDefaults();
-                SaveScanSettingsToXmlFile(true);
+                // The session is one shared instance: its saved settings take the values of a new (default) session
+                global::RemoteScan.ScanSettings.RemoteScanSession session = global::RemoteScan.ScanSettings.RemoteScanSession.GetInstance();
+                global::RemoteScan.ScanSettings.RemoteScanSession defaults = new global::RemoteScan.ScanSettings.RemoteScanSession();
+                foreach (System.Reflection.PropertyInfo property in session.GetType().GetProperties())
+                {
+                    if (property.CanWrite && property.Name != "CustomSizeItemsList" && !Attribute.IsDefined(property, typeof(System.Xml.Serialization.XmlIgnoreAttribute)))
+                    {
+                        property.SetValue(session, property.GetValue(defaults));
+                    }
+                }
             }
         }
 
