@@ -42,7 +42,6 @@ namespace FTPServer
             ServiceProvider provider = services.BuildServiceProvider();
             provider.GetRequiredService<IFtpServer>().ConfigureConnection += (sender, e) => ((IObservable<IFtpConnectionEvent>)e.Connection).Subscribe(new ScanReceiver(e.Connection));
             provider.GetRequiredService<IFtpServerHost>().StartAsync(CancellationToken.None).Wait();
-            LogUtility.Logger.WriteLog("FTP server listening on port " + port, "Main()");
 
             PeriodicProfileUpdateLogic periodicProfileUpdate = new PeriodicProfileUpdateLogic();
             int interval = periodicProfileUpdate.GetTimerForPeriodicProfileUpdate();
