@@ -545,6 +545,7 @@ namespace NetworkScannerToolNew
                 CpoProxyHost = config.CpoProxyHost;
                 CpoProxyUserName = config.CpoProxyUserName;
                 ThemeIndex = Convert.ToInt16(config.ThemeIndex);
+                Resources.MergedDictionaries[0] = new ResourceDictionary() { Source = new Uri(ThemeIndex == 3 ? "/Color Schemes/BlackTheme.xaml" : ThemeIndex == 2 ? "/Color Schemes/GrayTheme.xaml" : "/Color Schemes/BlueTheme.xaml", UriKind.Relative) };
                 IsCPOEnabled = Convert.ToBoolean(config.IsCPOEnabled);
                 if (!string.IsNullOrEmpty(config.CpoProxyPassword)) 
                 {
