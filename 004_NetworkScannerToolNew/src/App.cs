@@ -300,6 +300,10 @@ namespace NetworkScannerToolNew
         {
             return ProfileOperations.GenUtilsInternal.GetValidHostIP();
         }
+        public static Tuple<bool, string, string> IsSharpDeskInstalled()
+        {
+            return ProfileOperations.GenUtilsInternal.IsSharpDeskInstalled();
+        }
         public static string NSTGetModuleFileName()
         {
             string module = string.Empty;

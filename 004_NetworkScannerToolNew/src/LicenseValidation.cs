@@ -143,12 +143,17 @@ namespace NetworkScannerToolNew
             LogUtility.Logger.WriteLog(ex.Message, "GetLicenseStatus()");
             if(ex.GetType().Name == "LicenseUtilException" || ex.GetType().Name == "FileNotFoundException")
             {
-               MessageWindow.Show(Resources.LicenseLoadFailedText, Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.Error,
-                                  false, "", "", "", WindowStartupLocation.CenterOwner, true, 0, 0);
+               ShowLicenseLoadFailed();
             }
          }
 
          return nRet;
+      }
+
+      private static void ShowLicenseLoadFailed()
+      {
+         MessageWindow.Show(Resources.LicenseLoadFailedText, Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.Error,
+                            false, "", "", "", WindowStartupLocation.CenterOwner, true, 0, 0);
       }
 
       public static string GetKey()

@@ -36,11 +36,14 @@ namespace Microsoft.Shell
         {
             channelName = uniqueName + "_" + Environment.UserName;
             bool firstInstance;
-            singleInstanceMutex = new Mutex(true, channelName, out firstInstance);
-            if (!firstInstance)
+            Mutex mutex = new Mutex(true, channelName, out firstInstance);
+            if (firstInstance)
             {
-                singleInstanceMutex.Close();
-                singleInstanceMutex = null;
+                singleInstanceMutex = mutex;
+            }
+            else
+            {
+                mutex.Close();
                 SignalFirstInstance(Environment.GetCommandLineArgs());
             }
             return firstInstance;

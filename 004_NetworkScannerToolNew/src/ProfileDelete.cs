@@ -1,0 +1,9 @@
+namespace NetworkScannerToolNew
+{
+    /// <summary>
+    /// The delete confirmation dialog, as used for profiles.
+    /// </summary>
+    public class ProfileDelete : ScannerDelete
+    {
+    }
+}
