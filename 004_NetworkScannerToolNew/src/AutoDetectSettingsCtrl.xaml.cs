@@ -16,6 +16,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.ComponentModel;
 using NetworkScannerToolNew.Localization;
+using NstWizardNew.Model.NetworkScan;
 
 namespace NetworkScannerToolNew
 {

@@ -991,7 +991,7 @@ namespace NstWizardNew.Model.NetworkScan
             return true;
         }
 
-        public bool CheckValidIP(string scannerIP)
+        public static bool CheckValidIP(string scannerIP)
         {
             bool ret = false;
             try
@@ -1032,7 +1032,7 @@ namespace NstWizardNew.Model.NetworkScan
             return ret;
         }
 
-        public bool IsValidIPV4(string addr)
+        public static bool IsValidIPV4(string addr)
         {
             Regex checkIPv4 =
                 new Regex("^([1-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])(\\.([0-9]|[1-9][0-9]|1[0-9][0-9]|2[0-4][0-9]|25[0-5])){3}$");
@@ -1278,48 +1278,56 @@ namespace NstWizardNew.Model.NetworkScan
                     }
                 }
 
-                if (resolveStatus)
-                {
-                    //DNS Resolution Passed.
-                    if (scanner.HostAddressingMode == 2)
-                    {
-                        scanner.HostAddressingMode = 2;
-                        scanner.HostAddressing = 2;
-                    }
-                    else if (scanner.HostAddressingMode == 1)
-                    {
-                        scanner.HostAddressingMode = 1;
-                        scanner.HostAddressing = 1;
-                    }
-                    else if (scanner.HostAddressingMode == 0)
-                    {
-                        scanner.HostAddressingMode = 0;
-                        scanner.HostAddressing = 2;
-                    }
-                }
-                else
-                {
-                    //DNS Resolution failed.
-                    if (scanner.HostAddressingMode == 2)
-                    {
-                        scanner.HostAddressingMode = 1;
-                        scanner.HostAddressing = 1;
-                    }
-                    else if (scanner.HostAddressingMode == 1)
-                    {
-                        scanner.HostAddressingMode = 1;
-                        scanner.HostAddressing = 1;
-                    }
-                    else if (scanner.HostAddressingMode == 0)
-                    {
-                        scanner.HostAddressingMode = 0;
-                        scanner.HostAddressing = 1;
-                    }
-                }
+                UpdateScannerInfoBasedOnDNSResult(ref scanner, resolveStatus);
             }
             catch (Exception ex)
             {
                 LogUtility.Logger.WriteLog(ex.Message, "ResolveDNSInternally");
+            }
+        }
+
+        /// <summary>
+        /// Sets how the scanner is addressed from its addressing mode and the DNS result.
+        /// </summary>
+        public static void UpdateScannerInfoBasedOnDNSResult(ref Scanner scanner, bool resolveStatus)
+        {
+            if (resolveStatus)
+            {
+                //DNS Resolution Passed.
+                if (scanner.HostAddressingMode == 2)
+                {
+                    scanner.HostAddressingMode = 2;
+                    scanner.HostAddressing = 2;
+                }
+                else if (scanner.HostAddressingMode == 1)
+                {
+                    scanner.HostAddressingMode = 1;
+                    scanner.HostAddressing = 1;
+                }
+                else if (scanner.HostAddressingMode == 0)
+                {
+                    scanner.HostAddressingMode = 0;
+                    scanner.HostAddressing = 2;
+                }
+            }
+            else
+            {
+                //DNS Resolution failed.
+                if (scanner.HostAddressingMode == 2)
+                {
+                    scanner.HostAddressingMode = 1;
+                    scanner.HostAddressing = 1;
+                }
+                else if (scanner.HostAddressingMode == 1)
+                {
+                    scanner.HostAddressingMode = 1;
+                    scanner.HostAddressing = 1;
+                }
+                else if (scanner.HostAddressingMode == 0)
+                {
+                    scanner.HostAddressingMode = 0;
+                    scanner.HostAddressing = 1;
+                }
             }
         }
 
