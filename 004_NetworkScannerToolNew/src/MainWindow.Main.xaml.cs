@@ -77,6 +77,28 @@ namespace NetworkScannerToolNew
         public MainWindow()
         {
             InitializeComponent();
+            // The embedded panels raise their events without a null check: each one has its handler
+            AddNewProfileCtrl.OKSelected += AddProfileOK_Click;
+            AddNewProfileCtrl.CancelSelected += AddProfileCancel_Click;
+            AddNewProfileCtrl.SendToFolderSelected += SendToFolderSelected;
+            AddNewProfileCtrl.ImageProcessingSelected += ProfileOption_Selected;
+            AddNewProfileCtrl.OCRPropertiesSelected += ProfileOption_Selected;
+            AddNewProfileCtrl.LaunchProgramSelected += ProfileOption_Selected;
+            AddNewProfileCtrl.OverrideScannerFileNameSelected += ProfileOption_Selected;
+            AddNewProfileCtrl.ImageProcessingCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.ImageProcessingUnCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.OCRPropertiesCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.OCRPropertiesUnCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.LaunchProgramCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.LaunchProgramUnCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.OverrideScannerCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.OverrideScannerUnCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.SendToFolderCheckedEvent += ProfileOption_Changed;
+            AddNewProfileCtrl.SendToFolderUnCheckedEvent += ProfileOption_Changed;
+            SendToFolderControl.SendToFolderOKSelected += SendToFolderClosed;
+            SendToFolderControl.SendToFolderCancelSelected += SendToFolderClosed;
+            AddNewFolderMonitorProfileCtrl.OKSelected += AddFolderMonitorProfileOK_Click;
+            AddNewFolderMonitorProfileCtrl.CancelSelected += AddFolderMonitorProfileCancel_Click;
             _observableScannersList = new System.Collections.ObjectModel.ObservableCollection<Scanner>();
             _observableProfileList = new System.Collections.ObjectModel.ObservableCollection<Profile>();
             _observableMonitorProfileList = new System.Collections.ObjectModel.ObservableCollection<MonitoringProfile>();
@@ -467,6 +489,8 @@ namespace NetworkScannerToolNew
                 profilsave = new ProfileOperation();
                 profilsave.DoProfileOperationForUpdateNow(true);
 
+                App.CheckedScanners.Clear();
+                App.CheckedProfiles.Clear();
                 LoadScannersFromXML();
                 DisplayListView();
             }
@@ -1130,6 +1154,7 @@ namespace NetworkScannerToolNew
                     scanImpl.ReceiveStarted += scanImpl_ReceiveStarted;
                     scanImpl.ReceiveCompleted += scanImpl_ReceiveCompleted;
                 }
+                scanImpl.StopFtpServer();
                 if (!CheckScanPortInUse() || !await scanImpl.StartScan())
                 {
                     MessageWindow.Show(Localization.Resources.FTPPortInUse, Localization.Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.Error);
