@@ -121,7 +121,8 @@ namespace NetworkScannerToolNew
                 LoadScannersFromXML();
                 LoadFolderMonitorDataFromXML();
                 UpdateWizardCancelledOrNotLaunchedStatus();
-                ShowPage(App.CurrentPage);
+                // After the lists' own Loaded handlers, which show their "no profiles" panels
+                Dispatcher.BeginInvoke(new Action(() => ShowPage(App.CurrentPage)), DispatcherPriority.Loaded);
 
                 GetStatusOfCopier();
                 _scannerStatusTmr = new DispatcherTimer();
