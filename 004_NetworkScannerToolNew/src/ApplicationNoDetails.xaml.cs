@@ -5,6 +5,7 @@
  */
 using Microsoft.Win32;
 using SharpdeskLicenseAuth;
+using ProfileOperations;
 using System.Windows;
 using System.Windows.Input;
 

@@ -297,8 +297,8 @@ namespace NetworkScannerToolNew
                     _autoDetectConfig = new AutoDetectSettings();
                 }
 
-                ScannersList.SNMPV1Status = _autoDetectConfig.Snmpv1Status = Convert.ToBoolean(tglSNMPV1.IsChecked);
-                ScannersList.SNMPV3Status = _autoDetectConfig.Snmpv3Status = Convert.ToBoolean(tglSNMPV3.IsChecked);
+                ScannersList.SNMPV1Status = _autoDetectConfig.SNMPV1Status = Convert.ToBoolean(tglSNMPV1.IsChecked);
+                ScannersList.SNMPV3Status = _autoDetectConfig.SNMPV3Status = Convert.ToBoolean(tglSNMPV3.IsChecked);
                 ScannersList.UserName = _autoDetectConfig.UserName = txtUserName.Text;
                 ScannersList.AuthAlgorithm = _autoDetectConfig.AuthProtocol = cbAlgorithms.SelectionBoxItem.ToString();
                 _autoDetectConfig.AuthKey = passwordEncrypt(tbxAuthKey.Password, EncryptionKey);

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 
 using NetworkScannerToolNew.Localization;
+using ProfileOperations;
 using NetworkScannerToolNew.SharpdeskLicense.Auth;
 using NetworkScannerToolNew.SharpdeskLicense.Auth.Localization;
 

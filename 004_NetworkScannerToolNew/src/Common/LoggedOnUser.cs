@@ -13,6 +13,7 @@ namespace NetworkScannerToolNew.Common
     using Microsoft.Win32;
     using NetworkScannerToolNew.Localization;
     using LandeRix.PInvoke_Native;
+    using ProfileOperations;
 
     internal partial class LoggedOnUser
     {

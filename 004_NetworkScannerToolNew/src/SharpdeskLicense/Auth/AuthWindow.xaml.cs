@@ -1,4 +1,5 @@
 using SharpdeskLicenseAuth;
+using ProfileOperations;
 using Microsoft.Win32;
 using static global::SharpdeskLicenseAuth.SharpdeskLicenseAuth;
 using System;
