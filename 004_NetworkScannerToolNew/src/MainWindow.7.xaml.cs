@@ -56,7 +56,6 @@ namespace NetworkScannerToolNew
                                 string destPath = System.IO.Path.Combine(scanDestination, System.IO.Path.GetFileName(App.ReceivedFiles[i]));
                                 System.IO.File.Move(App.ReceivedFiles[i], destPath);
                                 _isRemoteScanExecuted = false;
-                                Close();
                             }
                         }
                         catch (Exception ex)
@@ -64,6 +63,7 @@ namespace NetworkScannerToolNew
                             LogUtility.Logger.WriteLog(ex.Message, "DeleteRemoteScannedFileConfirmation");
                         }
                     }
+                    Close();
                 }
             }
             catch (Exception ex)
