@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Xml;
 using System.Xml.Linq;
-using NstWizardNew.View.MainFrame;
+using MessageWindow = NstWizardNew.View.MainFrame.MessageWindow;
 using NstWizardNew.View.Localization;
 using System.Security.Principal;
 using System.Windows.Threading;
