@@ -23,6 +23,7 @@ using LogUtility;
 using NetworkScannerToolNew.Localization;
 using NetworkScannerToolNew.PInvoke_Native;
 using NetworkScannerToolNew.Common;
+using NstWizardNew.Model.NetworkScan;
 
 namespace NetworkScannerToolNew.RemoteScan
 {
