@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Net;
 using System.Data;
 using System.ComponentModel;
-using ListViewUI;
 using System.Linq;
 using System.Diagnostics;
 using System.Security.Policy;
@@ -18,7 +17,6 @@ using System.Net.Http;
 using System.Management;
 using System.Windows.Forms;
 using System.Windows;
-using ABRegular;
 using Microsoft.Win32;
 using System.Diagnostics.Eventing.Reader;
 using Sys = System.Windows.Controls;
@@ -84,7 +82,7 @@ namespace ProfileOperations
             return Dns.GetHostEntry(Dns.GetHostName()).HostName;
         }
 
-        private ProfileOperations.MfpModel GetModelNameFromNodeVal(int modelNodeVal)
+        internal static ProfileOperations.MfpModel GetModelNameFromNodeVal(int modelNodeVal)
         {
             MfpModel model = MfpModel.Invalid;
             switch (modelNodeVal)

@@ -16,7 +16,7 @@ namespace ProfileOperations
     /// provide the ability to interact with the windows registry in a 
     /// controled manner through the 32-bit registry view.
     /// </summary>
-    internal class RegistryWrapper
+    public class RegistryWrapper
     {
         // READ METHODS
         /// <summary>

@@ -8,7 +8,6 @@
  * drag the window. Closing saves the position to ProfileOperation statics and raises
  * ApplicationCloseEvent.
  */
-using Sharp.Controls;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics;
