@@ -9,7 +9,7 @@ namespace NetworkScannerTool.Tests
 {
     public class NetworkScannerToolTests
     {
-        const string LicenceKey = @"SOFTWARE\FenlaBex\Desktop Solutions\Common";
+        const string VendorKey = @"SOFTWARE\FenlaBex", LicenceKey = VendorKey + @"\Desktop Solutions\Common";
 
         class FirstApp : ISingleInstanceApp
         {
@@ -31,6 +31,7 @@ namespace NetworkScannerTool.Tests
         public void LicenceCheckRefusesWithoutAValidLicence()
         {
             Assert.Equal(0, LicenseValidation.GetLicenseStatus(App.APP_NETWORKSCANNERTOOL));
+            bool vendorKeyExisted = Registry.LocalMachine.OpenSubKey(VendorKey) != null;
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(LicenceKey))
             {
                 key.SetValue("ApplicationNo", "AB12345678");
@@ -41,9 +42,16 @@ namespace NetworkScannerTool.Tests
             }
             finally
             {
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey(LicenceKey, true))
+                if (vendorKeyExisted)
                 {
-                    key.DeleteValue("ApplicationNo");
+                    using (RegistryKey key = Registry.LocalMachine.OpenSubKey(LicenceKey, true))
+                    {
+                        key.DeleteValue("ApplicationNo");
+                    }
+                }
+                else
+                {
+                    Registry.LocalMachine.DeleteSubKeyTree(VendorKey);
                 }
             }
         }
