@@ -487,13 +487,10 @@ namespace NetworkScannerToolNew
                 App.DeletedScanners.Clear();
                 App.SetasDefaultList.Clear();
 
+                // The scanner communication window shows each result; when it closes, Apply shows what still waits
                 profilsave = new ProfileOperation();
-                profilsave.DoProfileOperationForUpdateNow(true);
-
-                App.CheckedScanners.Clear();
-                App.CheckedProfiles.Clear();
-                LoadScannersFromXML();
-                DisplayListView();
+                profilsave.ApplicationCloseEvent += (s, args) => EnableDisableApplyButton(false);
+                profilsave.DoProfileOperationForUpdateNow(false);
             }
             catch (Exception ex)
             {
