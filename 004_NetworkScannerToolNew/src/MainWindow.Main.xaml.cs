@@ -1136,9 +1136,8 @@ namespace NetworkScannerToolNew
         {
             try
             {
-                if (string.IsNullOrEmpty(App.RemoteScanSelected.IPAddress))
+                if (!IsRemoteScannerChosen())
                 {
-                    MessageWindow.Show(Localization.Resources.PleaseChooseScannerText, Localization.Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.Exclamation);
                     return;
                 }
                 NstConfigEntry config = XmlHelper.DeserializeFromFileWithIPSyncObj(App.NstConfigXML, typeof(NstConfigEntry)) as NstConfigEntry;
@@ -1168,10 +1167,24 @@ namespace NetworkScannerToolNew
             }
         }
 
+        private bool IsRemoteScannerChosen()
+        {
+            if (string.IsNullOrEmpty(App.RemoteScanSelected.IPAddress))
+            {
+                MessageWindow.Show(Localization.Resources.PleaseChooseScannerText, Localization.Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.Exclamation);
+                return false;
+            }
+            return true;
+        }
+
         private async void BtnOriginal_Click(object sender, RoutedEventArgs e)
         {
             try
             {
+                if (!IsRemoteScannerChosen())
+                {
+                    return;
+                }
                 var osaStatus = await GetOSAportStatus(App.RemoteScanSelected.IPAddress);
                 if (App.RemoteScanInstance == null)
                 {
