@@ -83,8 +83,8 @@ namespace NetworkScannerToolNew
             AddNewProfileCtrl.SendToFolderSelected += SendToFolderSelected;
             AddNewProfileCtrl.ImageProcessingSelected += ProfileOption_Selected;
             AddNewProfileCtrl.OCRPropertiesSelected += ProfileOption_Selected;
-            AddNewProfileCtrl.LaunchProgramSelected += ProfileOption_Selected;
-            AddNewProfileCtrl.OverrideScannerFileNameSelected += ProfileOption_Selected;
+            AddNewProfileCtrl.LaunchProgramSelected += LaunchProgramSelected;
+            AddNewProfileCtrl.OverrideScannerFileNameSelected += OverrideScannerFileNameSelected;
             AddNewProfileCtrl.ImageProcessingCheckedEvent += ProfileOption_Changed;
             AddNewProfileCtrl.ImageProcessingUnCheckedEvent += ProfileOption_Changed;
             AddNewProfileCtrl.OCRPropertiesCheckedEvent += ProfileOption_Changed;
@@ -97,6 +97,10 @@ namespace NetworkScannerToolNew
             AddNewProfileCtrl.SendToFolderUnCheckedEvent += ProfileOption_Changed;
             SendToFolderControl.SendToFolderOKSelected += SendToFolderClosed;
             SendToFolderControl.SendToFolderCancelSelected += SendToFolderClosed;
+            LaunchApplicationsOptionsCtrl.LaunchApplicationsOKSelected += LaunchApplicationsClosed;
+            LaunchApplicationsOptionsCtrl.LaunchApplicationsCancelSelected += LaunchApplicationsClosed;
+            AcquirePropertiesCtrl.AcquirePropertiesOKSelected += AcquirePropertiesClosed;
+            AcquirePropertiesCtrl.AcquirePropertiesCancelSelected += AcquirePropertiesClosed;
             AddNewFolderMonitorProfileCtrl.OKSelected += AddFolderMonitorProfileOK_Click;
             AddNewFolderMonitorProfileCtrl.CancelSelected += AddFolderMonitorProfileCancel_Click;
             _observableScannersList = new System.Collections.ObjectModel.ObservableCollection<Scanner>();
@@ -567,24 +571,96 @@ namespace NetworkScannerToolNew
 
         private void ProfileOption_Selected(object sender)
         {
-            // The image processing, OCR, program and file name detail settings have no panel in this program
+            // The image processing and OCR detail settings have no panel in this program
+        }
+
+        private void ShowProfileOptionPanel(UserControl panel)
+        {
+            panel.Visibility = Visibility.Visible;
+            DisplayUIElement(panel);
+        }
+
+        private void HideProfileOptionPanel(UserControl panel)
+        {
+            HideUIElement(panel);
+            panel.Visibility = Visibility.Collapsed;
         }
 
         private void SendToFolderSelected(object sender)
         {
             SendToFolderControl.SaveInTxtBox.Text = _moveToFolder.TargetPath;
-            SendToFolderControl.Visibility = Visibility.Visible;
-            DisplayUIElement(SendToFolderControl);
+            SendToFolderControl.CreateSubFolderChkBox.IsChecked = _moveToFolder.CreateSubFolder;
+            SendToFolderControl.TimeRule.IsChecked = _moveToFolder.SubFolderRule == "Y/M/D/H";
+            SendToFolderControl.DateRule.IsChecked = _moveToFolder.SubFolderRule == "Y/M/D";
+            SendToFolderControl.MonthRule.IsChecked = _moveToFolder.SubFolderRule == "Y/M";
+            ShowProfileOptionPanel(SendToFolderControl);
         }
 
+        /// <summary>
+        /// The folder and the date sub folder (the rules the flow reads: Y/M/D/H, Y/M/D, Y/M)
+        /// </summary>
         private void SendToFolderClosed(object sender)
         {
             if (sender == SendToFolderControl.OKBtn)
             {
                 _moveToFolder.TargetPath = SendToFolderControl.SaveInTxtBox.Text.Trim();
+                _moveToFolder.CreateSubFolder = SendToFolderControl.CreateSubFolderChkBox.IsChecked == true;
+                _moveToFolder.SubFolderRule = SendToFolderControl.TimeRule.IsChecked == true ? "Y/M/D/H" : SendToFolderControl.MonthRule.IsChecked == true ? "Y/M" : "Y/M/D";
             }
-            HideUIElement(SendToFolderControl);
-            SendToFolderControl.Visibility = Visibility.Collapsed;
+            HideProfileOptionPanel(SendToFolderControl);
+        }
+
+        private void LaunchProgramSelected(object sender)
+        {
+            LaunchApplicationsOptionsCtrl.ProgramFileTxtBox.Text = _launchPgm.AppPath;
+            LaunchApplicationsOptionsCtrl.CmdLineParamTxtBox.Text = _launchPgm.CmdArg.Value;
+            ShowProfileOptionPanel(LaunchApplicationsOptionsCtrl);
+        }
+
+        private void LaunchApplicationsClosed(object sender)
+        {
+            if (sender == LaunchApplicationsOptionsCtrl.OKBtn)
+            {
+                _launchPgm.AppPath = LaunchApplicationsOptionsCtrl.ProgramFileTxtBox.Text.Trim();
+                _launchPgm.CmdArg.Type = LaunchApplicationsOptions.CmdArgumentType;
+                _launchPgm.CmdArg.Value = LaunchApplicationsOptionsCtrl.CmdLineParamTxtBox.Text;
+            }
+            HideProfileOptionPanel(LaunchApplicationsOptionsCtrl);
+        }
+
+        /// <summary>
+        /// Scan file name: a date in one of the culture's formats, or a custom prefix
+        /// </summary>
+        private void OverrideScannerFileNameSelected(object sender)
+        {
+            if (dateFormats.Count == 0)
+            {
+                LoadAcquireProperties();
+            }
+            AcquirePropertiesCtrl.CurrentDateFormatCombo.ItemsSource = alldates;
+            AcquirePropertiesCtrl.CurrentDateFormatCombo.SelectedIndex = Math.Max(0, dateFormats.IndexOf(_overrdScanfileName.DateFormat.Value));
+            AcquirePropertiesCtrl.CustomPrefixTxtBox.Text = _overrdScanfileName.CustomPrefix.Value;
+            AcquirePropertiesCtrl.CustomPrefixRadio.IsChecked = _overrdScanfileName.CustomPrefix.Enabled;
+            AcquirePropertiesCtrl.CurrentDateFormatRadio.IsChecked = !_overrdScanfileName.CustomPrefix.Enabled;
+            ShowProfileOptionPanel(AcquirePropertiesCtrl);
+        }
+
+        private void AcquirePropertiesClosed(object sender)
+        {
+            if (sender == AcquirePropertiesCtrl.OKBtn)
+            {
+                bool isCustomPrefix = AcquirePropertiesCtrl.CustomPrefixRadio.IsChecked == true;
+                if (isCustomPrefix && string.IsNullOrWhiteSpace(AcquirePropertiesCtrl.CustomPrefixTxtBox.Text))
+                {
+                    MessageWindow.Show(Localization.Resources.CustomPrefixEmptyMsg, Localization.Resources.DisplayNST, MessageWindowButton.OK, MessageWindowImage.Exclamation);
+                    return;
+                }
+                _overrdScanfileName.CustomPrefix.Enabled = isCustomPrefix;
+                _overrdScanfileName.CustomPrefix.Value = AcquirePropertiesCtrl.CustomPrefixTxtBox.Text.Trim();
+                _overrdScanfileName.DateFormat.Enabled = !isCustomPrefix;
+                _overrdScanfileName.DateFormat.Value = dateFormats.Count > 0 ? dateFormats[Math.Max(0, AcquirePropertiesCtrl.CurrentDateFormatCombo.SelectedIndex)] : string.Empty;
+            }
+            HideProfileOptionPanel(AcquirePropertiesCtrl);
         }
 
         /// <summary>
@@ -691,6 +767,12 @@ namespace NetworkScannerToolNew
                 flow.MoveToFolder = _moveToFolder;
                 flow.OverrdScanfileName = _overrdScanfileName;
                 flow.MoveToCPOFolder = _moveToCPOFolder;
+                if (_moveToCPOFolder.Enabled)
+                {
+                    _moveToCPOFolder.UserName = AddNewProfileCtrl.CPOUserNameTxtBox.Text.Trim();
+                    _moveToCPOFolder.Password = AddNewProfileCtrl.CPOPasswordBox.Password;
+                    _moveToCPOFolder.MainUID = AddNewProfileCtrl.MainUID;
+                }
                 flow.SendEmail.Enabled = AddNewProfileCtrl.EmailChkBox.IsChecked == true;
                 flow.OptimizeWebView.Enabled = AddNewProfileCtrl.OptimizePDFChkBox.IsChecked == true;
                 XmlHelper.SerializeToFileWithIPSyncObj(nstData, App.NSTDataXML);
