@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using NstWizardNew;
 using NstWizardNew.Model.NetworkScan;
+using ScannerStub;
 using SerializeManager;
 using Xunit;
 
@@ -35,12 +37,43 @@ namespace NetworkScannerTool.Tests
             Assert.False(Validator.CheckValidIP("scanner-1"));
         }
 
-        [Fact]
-        public void AddDeviceReportsServerNotFoundWhenNoScannerAnswers()
+        static T WithScanner<T>(Func<T> job)
         {
-            var result = new Validator().ValidateScanner("127.0.0.1", new Scanner { IPAddress = "127.0.0.1" }, false).Result;
-            Assert.Null(result.Item1);
-            Assert.Equal("ServerNotFound", result.Item2);
+            var stub = new StubScanner();
+            stub.Start("http://127.0.0.1:80/");
+            try
+            {
+                return job();
+            }
+            finally
+            {
+                stub.Stop();
+            }
+        }
+
+        [Fact]
+        public void AddDeviceReadsTheScannerAndRefusesItOnceItIsInNSTData()
+        {
+            Scanner added = WithScanner(() => new Validator().ValidateScanner("127.0.0.1", new Scanner { IPAddress = "127.0.0.1" }, false).Result.Item1);
+            Assert.Equal("STUB0001Scannerstub", added.ID);
+            Assert.Equal(1, added.MfpModel);
+            Assert.True(added.NetScan);
+
+            var nst = new NSTData();
+            nst.ScannerData.Add(added);
+            XmlHelper.SerializeToFileWithIPSyncObj(nst, App.NSTDataXML);
+            var again = WithScanner(() => new Validator().ValidateScanner("127.0.0.1", new Scanner { IPAddress = "127.0.0.1" }, false).Result);
+            Assert.Null(again.Item1);
+            Assert.Equal("AlredyExist", again.Item2);
+        }
+
+        [Fact]
+        public void AutoDetectedScannerIsValidatedAndItsDescriptionSavedForProfileRegistration()
+        {
+            List<Scanner> found = WithScanner(() => new Validator().ValidateAutoDetectedIPs(new List<Scanner> { new Scanner { IPAddress = "127.0.0.1" } }).Result);
+            Assert.True(Assert.Single(found).AutoDetected);
+            string saved = Path.Combine(Path.GetDirectoryName(App.NSTDataXML), "127.0.0.1_SoapResponse.xml");
+            Assert.Contains("<modelName>Scanner stub</modelName>", File.ReadAllText(saved));
         }
     }
 }

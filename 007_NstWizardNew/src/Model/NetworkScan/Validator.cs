@@ -1100,11 +1100,12 @@ namespace NstWizardNew.Model.NetworkScan
                 deviceInfo = GetDeviceInformation(scannerFeatures.Item4, isLegacyCopier,
                                                scanner.IPAddress, scannerFeatures.Item5);
 
-                if (_isEditScanner && !IsSameTypeOfCopier(scannerFeatures.Item2 + deviceInfo[0], scanner))
+                string deviceId = Regex.Replace(scannerFeatures.Item2 + deviceInfo[0], "[ \t\n]", string.Empty);
+                if (_isEditScanner && !IsSameTypeOfCopier(deviceId, scanner))
                 {
                     return new Tuple<Scanner, string, string, XmlDocument>(null, "MFPNotOfSameType", string.Empty, null);
                 }
-                else if (!_isEditScanner && IsMfpAlreadyExist(scannerFeatures.Item2 + deviceInfo[0]))
+                else if (!_isEditScanner && IsMfpAlreadyExist(deviceId))
                 {
                     return new Tuple<Scanner, string, string, XmlDocument>(null, "AlredyExist", string.Empty, null);
                 }
