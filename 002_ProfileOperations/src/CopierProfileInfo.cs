@@ -273,7 +273,7 @@ namespace ProfileOperations
                     }
                 }
 
-                if (GenUtilsInternal.IsIPValid(newHostIp))
+                if (GenUtilsInternal.IsNewIPValid(prevhostIP, newHostIp))
                 {
                     bHostIPChanged = true;
                 }

@@ -327,12 +327,12 @@ namespace ProfileOperations
                 EncodedPassword = GetUrlEncodedString_LegacyMFP(password, model);
             }
 
-            if (EncodedUsername.Contains("&"))
+            if (username.Contains("&") || EncodedUsername.Contains("&"))
             {
                 username = username.Replace("&", "%26");
                 EncodedUsername = EncodedUsername.Replace("&", "%26");
             }
-            if (EncodedPassword.Contains("&"))
+            if (password.Contains("&") || EncodedPassword.Contains("&"))
             {
                 password = password.Replace("&", "%26");
                 EncodedPassword = EncodedPassword.Replace("&", "%26");

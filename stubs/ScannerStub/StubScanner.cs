@@ -24,8 +24,8 @@ namespace ScannerStub
 
         const string CopierXml = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><COPIER xmlns:ftp=\"urn:stub:ftp\" netscan=\"open\" sn=\"STUB0001\" type=\"Scanner stub\" Location=\"\" name=\"Scanner stub\">" +
             "<SETUP><DNS><_1SERVER></_1SERVER><_2SERVER></_2SERVER></DNS></SETUP><HTTPPROFILE>" +
-            "<ADD action=\"/scan_desktop_nst.html\" submit=\"B1\"><PROFILENAME name=\"deskprofilename\"/><PROFILESORT name=\"initial\"/><PROFILEPATH name=\"processdir\"/><HOSTIP name=\"deskaddress\"/><HOSTPORT name=\"deskportnum\"/><ftp:USER name=\"deskuser\"/><ftp:PASSWORD name=\"deskpass\"/></ADD>" +
-            "<UPDATE action=\"/scan_desktop_nst_edit.html\" submit=\"B1\"><PROFILENAME name=\"deskprofilename2\"/><PROFILESORT name=\"initial\"/><PROFILEPATH name=\"processdir\"/><HOSTIP name=\"deskaddress\"/><HOSTPORT name=\"deskportnum\"/><ftp:USER name=\"deskuser\"/><ftp:PASSWORD name=\"deskpass\"/></UPDATE>" +
+            "<ADD action=\"/scan_desktop_nst.html\" submit=\"B1\"><PROFILENAME name=\"deskprofilename\"/><PROFILESORT name=\"initial\"/><PROFILEPATH name=\"processdir\"/><HOSTIP name=\"deskaddress\"/><HOSTPORT name=\"deskportnum\"/><ftp:USER name=\"deskuser\"/><ftp:PASSWORD name=\"deskpass\"/><BUTTONADD name=\"B1\" value=\"\"/></ADD>" +
+            "<UPDATE action=\"/scan_desktop_nst_edit.html\" submit=\"B1\"><PROFILENAME name=\"deskprofilename2\"/><PROFILESORT name=\"initial\"/><PROFILEPATH name=\"processdir\"/><HOSTIP name=\"deskaddress\"/><HOSTPORT name=\"deskportnum\"/><ftp:USER name=\"deskuser\"/><ftp:PASSWORD name=\"deskpass\"/><BUTTONADD name=\"B1\" value=\"\"/></UPDATE>" +
             "<DELETE action=\"/delete_nst.html\" submit=\"B1\"><PROFILENAME name=\"profname\"/><BUTTONDEL name=\"B1\" value=\"\"/></DELETE></HTTPPROFILE></COPIER>";
 
         static string HttpProfile(string page, string submit, bool full)

@@ -105,7 +105,7 @@ namespace Mfpngbh
                 }
                 else if (scanner.ProfileFailCount > 0)
                 {
-                    NstConfigEntry config = GenUtilsInternal.GetNSTConfigData();
+                    NstConfigEntry config = XmlHelper.DeserializeFromFileWithIPSyncObj(FileHelper.GetNstAppDataPath(NSTVERSION, "NstConfig.xml", true), typeof(NstConfigEntry)) as NstConfigEntry;
                     int timeout = (config != null && config.nstConfig != null) ? config.nstConfig.DiscardedScannerTimeout : 0;
                     discarded = timeout > 0 && (scanner.CurrentProfileFailTime - scanner.InitialProfileFailTime).TotalMinutes >= timeout;
                 }
