@@ -298,7 +298,7 @@ namespace NstWizardNew.View.MainFrame
                     string messageText = String.Format(Localization.Resources.CopierUnableToAddText, IPAddressOrName);
                     _validatorMessage.ShowActivated = true;
                     _validatorMessage.Owner = this;
-                    _validatorMessage.SetMessageForDialogue(messageText, Localization.Resources.DeviceIsNotValidText);
+                    _validatorMessage.SetMessageForDialogue(messageText, string.Format(Localization.Resources.DeviceIsNotValidText, IPAddress));
                     _validatorMessage.ShowDialog();
                     return null;
                 }

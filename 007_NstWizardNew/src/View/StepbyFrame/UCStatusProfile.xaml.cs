@@ -62,6 +62,7 @@ namespace NstWizardNew.View.StepbyFrame
         private async void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             succededcount = 0;
+            _main._FinishMode = MainWindow.FinishMode.Complete;
             this.txtprofilestatussave.Visibility= this.txtprofilestatusCompletError.Visibility = this.txtprofilestatusUnableSaveany.Visibility = this.txtprofilestatusStopped.Visibility = this.BtnSave.Visibility= Visibility.Hidden;
             this.txtprofilestatusDuring.Visibility = this.BtnStop.Visibility = Visibility.Visible;
             this._main.BtnNext.IsEnabled = false;
