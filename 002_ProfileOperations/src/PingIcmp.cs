@@ -71,6 +71,11 @@ namespace ProfileOperations
                 // not caught here.
                 Logger.WriteLog(pingexcpt.Message, "ProfileOperation-ICMP");
 			}
+			catch (System.Net.Sockets.SocketException socketexcpt)
+			{
+				// Mono reports a name it cannot resolve this way, not wrapped in a PingException.
+				Logger.WriteLog(socketexcpt.Message, "ProfileOperation-ICMP");
+			}
 			return false;
 		}
 	}
