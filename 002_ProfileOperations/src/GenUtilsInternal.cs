@@ -615,7 +615,7 @@ namespace ProfileOperations
             Process currentprocess = Process.GetCurrentProcess();
             if (null != currentprocess)
             {
-                strMyAssemblyPath = Path.GetDirectoryName(currentprocess.MainModule.FileName);
+                strMyAssemblyPath = AppDomain.CurrentDomain.BaseDirectory;
             }
             return strMyAssemblyPath;
         }
