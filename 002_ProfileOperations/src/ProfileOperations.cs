@@ -2,7 +2,7 @@
  * Declares the value types and enums that profile operations share: per-scanner results, the
  * device protocol kind, pending profile counts, operation codes, and the buttons and images for
  * message boxes. The structs are plain field holders with no logic, so copies are independent
- * values.
+ * values. ProfileOperation, at the end, pushes the profile entries waiting on the scanners.
  */
 namespace ProfileOperations
 {
