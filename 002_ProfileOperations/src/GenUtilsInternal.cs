@@ -674,7 +674,7 @@ namespace ProfileOperations
             return string.Empty;
         }
 
-        private static String GetDefaultPath()
+        public static String GetDefaultPath()
         {
             string strdefaultPath = string.Empty;
             try

@@ -69,52 +69,12 @@ namespace NstWizardNew
         #endregion
 
         #region Paths
-        private static string GetInboxPathFromHKLM()
-        {
-            try
-            {
-                object inboxPath = new RegistryWrapper().Read(@"SOFTWARE\FenlaBex\Nordebex", "InboxPath", RegistryHive.LocalMachine);
-                if (inboxPath != null)
-                {
-                    return inboxPath.ToString();
-                }
-            }
-            catch (Exception ex)
-            {
-                LogUtility.Logger.WriteLog(ex.Message, "GetInboxPathFromHKLM()");
-            }
-            return string.Empty;
-        }
-
+        /// <summary>
+        /// The default scan folder: the inbox of the companion software, else My Documents (002 reads it).
+        /// </summary>
         public static string GetDefaultPath()
         {
-            string InboxPath = string.Empty;
-            try
-            {
-                RegistryWrapper registry = new RegistryWrapper();
-                object commonInboxPathYN = registry.Read(@"SOFTWARE\FenlaBex\Nordebex", "CommonInboxPath", RegistryHive.LocalMachine);
-                if (commonInboxPathYN != null && commonInboxPathYN.ToString().Equals("Y", StringComparison.OrdinalIgnoreCase))
-                {
-                    return GetInboxPathFromHKLM();
-                }
-
-                object path1 = registry.Read(@"SOFTWARE\FenlaBex\NordeBex", "InboxPath", RegistryHive.CurrentUser);
-                if (path1 != null)
-                {
-                    return path1.ToString();
-                }
-
-                object path2 = registry.Read(@"Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Personal", RegistryHive.CurrentUser);
-                if (path2 != null)
-                {
-                    InboxPath = path2.ToString();
-                }
-            }
-            catch (Exception ex)
-            {
-                LogUtility.Logger.WriteLog(ex.Message, "GetDefaultPath()");
-            }
-            return InboxPath;
+            return ProfileOperations.GenUtilsInternal.GetDefaultPath();
         }
 
         public static string GetMyDocumentsPath()
