@@ -24,7 +24,7 @@ namespace NetworkScannerTool.Tests
             listener.Stop();
             WriteData(false);
 
-            string exe = Path.Combine(Path.GetDirectoryName(typeof(FTPServerTests).Assembly.Location), "..", "003_FTPServer", "FTPServer.exe");
+            string exe = Path.Combine(Path.GetDirectoryName(typeof(FTPServerTests).Assembly.Location), "..", "FTPServer.exe");
             var info = new ProcessStartInfo("mono", "\"" + exe + "\"") { UseShellExecute = false };
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["HOME"] = home;
