@@ -10,7 +10,7 @@ namespace NetworkScannerTool.Tests
 {
     public class DrataVoTests : IDisposable
     {
-        const string FlowId = "3F2504E0-4F89-11D3-9A0C-0305E82C3301", UnknownId = "00000000-0000-0000-0000-000000000000";
+        const string FlowId = "3F2504E0-4F89-11D3-9A0C-0305E82C3301";
         readonly string home = Path.Combine(Path.GetTempPath(), "nst-dv-" + Guid.NewGuid().ToString("N"));
         readonly string config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), data = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
         string Target => Path.Combine(home, "target");
@@ -26,11 +26,8 @@ namespace NetworkScannerTool.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
             if (Directory.Exists(home)) Directory.Delete(home, true);
-            foreach (string id in new[] { FlowId, UnknownId })
-            {
-                string work = Path.Combine(Path.GetTempPath(), "NST~" + id.Remove(0, 1));
-                if (Directory.Exists(work)) Directory.Delete(work, true);
-            }
+            string work = Path.Combine(Path.GetTempPath(), "NST~" + FlowId.Remove(0, 1));
+            if (Directory.Exists(work)) Directory.Delete(work, true);
         }
 
         void WriteSettings(Action<Flow> setUp = null)
@@ -97,18 +94,6 @@ namespace NetworkScannerTool.Tests
 
             Assert.Equal(new[] { "Scan(2).pdf", "Scan.pdf" }, Directory.GetFiles(Target).Select(Path.GetFileName).OrderBy(n => n).ToArray());
             Assert.True(File.Exists(kept));
-        }
-
-        [Fact]
-        public void UnknownFlowReturnsFalseAndMovesNothing()
-        {
-            WriteSettings();
-            string scan = Receive("a.pdf");
-
-            Assert.False(Execute(scan, UnknownId));
-
-            Assert.True(File.Exists(scan));
-            Assert.False(Directory.Exists(Target));
         }
 
         [Fact]

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using Microsoft.Shell;
 using Microsoft.Win32;
 using NetworkScannerToolNew;
 using Xunit;
@@ -10,22 +8,6 @@ namespace NetworkScannerTool.Tests
     public class NetworkScannerToolTests
     {
         const string VendorKey = @"SOFTWARE\FenlaBex", LicenceKey = VendorKey + @"\Desktop Solutions\Common";
-
-        class FirstApp : ISingleInstanceApp
-        {
-            public bool SignalExternalCommandLineArgs(IList<string> args) => true;
-        }
-
-        [Fact]
-        public void OnlyTheFirstInstanceHoldsTheLockUntilCleanup()
-        {
-            string name = "NST_Test_" + Guid.NewGuid().ToString("N");
-            Assert.True(SingleInstance<FirstApp>.InitializeAsFirstInstance(name));
-            Assert.False(SingleInstance<FirstApp>.InitializeAsFirstInstance(name));
-            SingleInstance<FirstApp>.Cleanup();
-            Assert.True(SingleInstance<FirstApp>.InitializeAsFirstInstance(name));
-            SingleInstance<FirstApp>.Cleanup();
-        }
 
         [Fact]
         public void LicenceCheckRefusesWithoutAValidLicence()

@@ -125,8 +125,11 @@ namespace NetworkScannerTool.Tests
         public void NetworkChangeBlocksScannersThatNoLongerAnswer()
         {
             WriteNstData(Tuple.Create("127.0.0.1", true, new string[0]), Tuple.Create("scanner.invalid", false, new string[0]));
+            var nst = (NSTData)XmlHelper.DeserializeFromFileWithIPSyncObj(NstDataXml, typeof(NSTData));
+            nst.Service.PrevNetID = "0.0.0.0";
+            XmlHelper.SerializeToFileWithIPSyncObj(nst, NstDataXml);
 
-            new Mfpngbh.CopierStatus().UpdateBlockedStatusForScanners(true, false);
+            CopierProfileInfo.SetOrResetScannerBlockedStatus();
 
             Assert.Equal(new[] { false, true }, Saved.Select(s => s.Blocked));
             Assert.Equal(new[] { true, false }, Saved.Select(s => s.AllowAccessStatus));

@@ -67,8 +67,8 @@ namespace ProfileOperations
 			}
 			catch (PingException pingexcpt)
 			{
-                // Ping failures are logged and reported as unreachable; other exception types are
-                // not caught here.
+                // Ping failures, and the SocketException below, are logged and reported as
+                // unreachable; other exception types are not caught here.
                 Logger.WriteLog(pingexcpt.Message, "ProfileOperation-ICMP");
 			}
 			catch (System.Net.Sockets.SocketException socketexcpt)

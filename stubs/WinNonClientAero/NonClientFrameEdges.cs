@@ -6,10 +6,5 @@ namespace WinNonClientAero
     [Flags]
     public enum NonClientFrameEdges
     {
-        None = 0,
-        Left = 1,
-        Top = 2,
-        Right = 4,
-        Bottom = 8
     }
 }

@@ -7,6 +7,62 @@ using System.IO;
 
 namespace XSCProfileHeader
 {
+    public enum MessageWindowButton
+    {
+        /// <summary>
+        /// OK button only
+        /// </summary>
+        OK,
+        /// <summary>
+        /// OK and Cancel buttons
+        /// </summary>
+        OKCancel,
+        /// <summary>
+        /// Yes, No and Cancel buttons
+        /// </summary>
+        YesNoCancel = 3,
+        /// <summary>
+        /// Yes and No buttons
+        /// </summary>
+        YesNo,
+        /// <summary>
+        /// Open folder and OK buttons
+        /// </summary>
+        OpenFolderOK,
+        /// <summary>
+        /// Update and Don't Update buttons
+        /// </summary>
+        UpdateDontUpdate,
+    }
+
+    public enum MessageWindowResult
+    {
+        /// <summary>
+        /// No result yet
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// OK button was clinked
+        /// </summary>
+        OK,
+        /// <summary>
+        /// Cancel button was clicked
+        /// </summary>
+        Cancel,
+        /// <summary>
+        /// Yes button was clicked
+        /// </summary>
+        Yes = 6,
+        /// <summary>
+        /// No button was clicked
+        /// </summary>
+        No,
+        /// <summary>
+        /// Open folder button was clicked
+        /// </summary>
+        OpenFolder = 7,
+    }
+
     public partial class MainWindow : Window
     {
         #region Public fields

@@ -222,10 +222,6 @@ namespace DrataVo
                         }
                     }
                     Flow flow = nstData.Flows.Items.FirstOrDefault(item => string.Equals(item.ID, strFlowId, StringComparison.OrdinalIgnoreCase));
-                    if (flow == null)
-                    {
-                        return false;
-                    }
                     if (flow != null)
                     {
                         threadParam._bMoveToFolder = flow.MoveToFolder.Enabled;

@@ -1,3 +1,4 @@
+// Stands in for the remote-scan library's custom paper size list (RemoteScan.ScanSettings.CustomSizeItem, CustomSizeItemsList).
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using SerializeManager;

@@ -1,3 +1,4 @@
+// Stands in for the remote-scan library's scan settings (RemoteScan.ScanSettings.RemoteScanSession and its options).
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using SerializeManager;
