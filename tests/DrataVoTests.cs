@@ -40,9 +40,7 @@ namespace NetworkScannerTool.Tests
             setUp?.Invoke(flow);
             nst.Flows.Add(flow);
             XmlHelper.SerializeToFileWithIPSyncObj(nst, FileHelper.GetNstAppDataPath("2.0.10", "NSTData.xml", true));
-            var entry = new NstConfigEntry();
-            entry.nstConfig.ScanNotifier.DisplayLimitInDays = 30;
-            XmlHelper.SerializeToFileWithIPSyncObj(entry, FileHelper.GetNstAppDataPath("2.0.10", "NstConfig.xml", true));
+            XmlHelper.SerializeToFileWithIPSyncObj(new NstConfigEntry(), FileHelper.GetNstAppDataPath("2.0.10", "NstConfig.xml", true));
         }
 
         static string Receive(string name)
@@ -73,7 +71,8 @@ namespace NetworkScannerTool.Tests
             Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(dest), "b.pdf")));
             var doc = new XmlDocument();
             doc.Load(FileHelper.GetNstAppDataPath("2.0.10", "ScanFileDetails.xml", true));
-            Assert.Equal(dest, doc.SelectSingleNode("ScanFileDetails/Users/User/Files/File/@Name").Value);
+            Assert.Equal(new[] { dest, Path.Combine(Path.GetDirectoryName(dest), "b.pdf") },
+                doc.SelectNodes("ScanFileDetails/Users/User/Files/File/@Name").Cast<XmlNode>().Select(n => n.Value).OrderBy(n => n));
             doc.Load(FileHelper.GetNstAppDataPath("2.0.10", "DefProfileScanFileDetails.xml", true));
             Assert.Equal(dest, doc.SelectSingleNode("//ScanProfile[Name='Office']/scandestinations/ScanDestination[Path='" + Target + "']/Files[@subFolder='" + DateTime.Now.ToString("yyyy-MM-dd") + "']/File/@Name").Value);
         }

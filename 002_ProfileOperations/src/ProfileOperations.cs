@@ -42,13 +42,13 @@ namespace ProfileOperations
         /// </summary>
         Cprxml,
         /// <summary>
-        /// The latest MFP (SOAP profile-add pages); same value as Mfpif
-        /// </summary>
-        OptraDvcr = Mfpif,
-        /// <summary>
         /// If the Mfp device type is not set
         /// </summary>
-        Invalid
+        Invalid,
+        /// <summary>
+        /// The latest MFP (SOAP profile-add pages); same value as Mfpif
+        /// </summary>
+        OptraDvcr = Mfpif
     }
 
     /// <summary>

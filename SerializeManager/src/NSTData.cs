@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Xml.Serialization;
 
 namespace SerializeManager
@@ -45,7 +46,7 @@ namespace SerializeManager
         public List<Scanner> Items { get { return items; } set { items = value; } }
     }
 
-    public class Scanner
+    public class Scanner : INotifyPropertyChanged
     {
         public enum ScannerStatus { Online, Offline, CommunicationError, Blocked, offline, noproductsupport, ready, disabled, nonsharpscanner }
 
@@ -89,8 +90,19 @@ namespace SerializeManager
         public DateTime InitialProfileFailTime { get; set; }
         public DateTime CurrentProfileFailTime { get; set; }
         public ProfilesInScanner ProfileData { get; set; }
+        private ScannerStatus scannerStatusInfo;
         [XmlIgnore]
-        public ScannerStatus ScannerStatusInfo { get; set; }
+        public ScannerStatus ScannerStatusInfo
+        {
+            get { return scannerStatusInfo; }
+            set
+            {
+                scannerStatusInfo = value;
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ScannerStatusInfo)));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
     }
 
     public class ProfilesInScanner : ModelCollection<ProfileInfo>
@@ -314,6 +326,7 @@ namespace SerializeManager
         public Service()
         {
             Port = 4687;
+            UserActionOnIPChange = "Yes";
             Users = new Users();
             ProxyList = new ProxyConfig();
         }

@@ -112,6 +112,12 @@ namespace SerializeManager
 
     public class ScanNotifier
     {
+        public ScanNotifier()
+        {
+            DisplayLimitInDays = 7;
+            ScanNotifyPopUpWindow = true;
+        }
+
         public int DisplayLimitInDays { get; set; }
         /// <summary>The same setting as DisplayLimitInDays, under the name the preferences use.</summary>
         [XmlIgnore]

@@ -325,6 +325,7 @@ namespace NstWizardNew.View.StepbyFrame
                 data.Service.Prefix = user;
                 data.Service.Users.Add(new SerializeManager.User() { ID = UserID, Name = "anonymous", Password = "anonymous" });
                 data.Service.ActiveFTPUsers = UserID;
+                data.Service.AllowAnonymousFTP = true;
                 data.Service.PrevNetID = GenUtilsInternal.GetNetWorkId();
                 data.Service.PrevHostIP = ProfileData.GetHostIpAddress();
                 data.Service.ProxyList.Add(new SerializeManager.ProxyServer() { LoginName = user, Address = "", ProxyUserName = "", ProxyPassword = "" });
