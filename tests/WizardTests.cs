@@ -52,7 +52,7 @@ namespace NetworkScannerTool.Tests
         }
 
         [Fact]
-        public void AddDeviceReadsTheScannerAndRefusesItOnceItIsInNSTData()
+        public void AddDeviceReadsTheScannerRefusesItOnceItIsInNSTDataAndTakesItAgainOnceDeleted()
         {
             Scanner added = WithScanner(() => new Validator().ValidateScanner("127.0.0.1", new Scanner { IPAddress = "127.0.0.1" }, false).Result.Item1);
             Assert.Equal("STUB0001Scannerstub", added.ID);
@@ -65,6 +65,10 @@ namespace NetworkScannerTool.Tests
             var again = WithScanner(() => new Validator().ValidateScanner("127.0.0.1", new Scanner { IPAddress = "127.0.0.1" }, false).Result);
             Assert.Null(again.Item1);
             Assert.Equal("AlredyExist", again.Item2);
+
+            nst.DeletedScanners.Add(new CopierItem { ID = added.ID });
+            XmlHelper.SerializeToFileWithIPSyncObj(nst, App.NSTDataXML);
+            Assert.Equal(added.ID, WithScanner(() => new Validator().ValidateScanner("127.0.0.1", new Scanner { IPAddress = "127.0.0.1" }, false).Result.Item1?.ID));
         }
 
         [Fact]

@@ -436,6 +436,7 @@ namespace NetworkScannerToolNew
                             int editProfileIndex = _observableMonitorProfileList.IndexOf(editProfileItem);
 
                             editProfileItem.Description = AddNewFolderMonitorProfileCtrl.DescriptionTxtBox.Text.Trim();
+                            editProfileItem.MonitorFolderPath = objProfile.MonitorFolderPath;
 
                             if (_observableMonitorProfileList.Remove(editProfileItem))
                             {

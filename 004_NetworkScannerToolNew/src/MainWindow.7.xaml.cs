@@ -598,6 +598,7 @@ namespace NetworkScannerToolNew
                         foreach (var scanner in App.DeletedScanners)
                         {
                             deletedScannerList.Add(scanner);
+                            nSTData.MyScanners.Items.RemoveAll(item => item.ID == scanner.ID);
                         }
                     }
 

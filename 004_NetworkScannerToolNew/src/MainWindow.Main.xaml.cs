@@ -901,6 +901,7 @@ namespace NetworkScannerToolNew
         private void AddScannerCancel_Click(object sender, RoutedEventArgs e)
         {
             AddScannerManuallyGrid.Visibility = Visibility.Collapsed;
+            ScannerNameDescriptionTxtBox.Text = string.Empty;
             _addScanner = null;
             _isEditScanner = false;
             DisplayListView();
@@ -913,23 +914,34 @@ namespace NetworkScannerToolNew
                 Scanner current = ScannersListItemListView.SelectedItem as Scanner;
                 Scanner scanner = null;
                 System.Xml.XmlDocument soapResponse = null;
+                string soapText = null;
                 if (_isEditScanner && current != null && current.IPAddress == IPAddressTxtBox.Text.Trim())
                 {
                     scanner = current;
                 }
                 else
                 {
+                    Scanner validated = _addScanner ?? new Scanner();
+                    if (IPAddressRadio.IsChecked == true)
+                    {
+                        validated.IPAddress = GetCopierIdentifier().Trim();
+                    }
+                    if (_isEditScanner && current != null)
+                    {
+                        validated.ID = current.ID;
+                    }
                     BeginAnimation();
-                    var result = await DoValidateOperation(GetCopierIdentifier().Trim(), HostNameRadio.IsChecked == true, _addScanner ?? new Scanner());
+                    var result = await DoValidateOperation(GetCopierIdentifier().Trim(), HostNameRadio.IsChecked == true, validated);
                     EndAnimation();
                     if (result == null)
                     {
                         return;
                     }
                     scanner = result.Item1;
+                    soapText = result.Item2;
                     soapResponse = result.Item3;
                 }
-                SaveScanner(scanner, _isEditScanner ? current : null, soapResponse);
+                SaveScanner(scanner, _isEditScanner ? current : null, soapText, soapResponse);
                 AddScannerCancel_Click(sender, e);
             }
             catch (Exception ex)
@@ -942,7 +954,7 @@ namespace NetworkScannerToolNew
         /// <summary>
         /// Keeps a validated (or edited) scanner in NSTData and the list; its profiles reach it on Apply
         /// </summary>
-        private void SaveScanner(Scanner scanner, Scanner replaced, System.Xml.XmlDocument soapResponse)
+        private void SaveScanner(Scanner scanner, Scanner replaced, string soapText, System.Xml.XmlDocument soapResponse)
         {
             NSTData nstData = XmlHelper.DeserializeFromFileWithIPSyncObj(App.NSTDataXML, typeof(NSTData)) as NSTData;
             if (nstData == null)
@@ -995,9 +1007,14 @@ namespace NetworkScannerToolNew
             XmlHelper.SerializeToFileWithIPSyncObj(nstData, App.NSTDataXML);
 
             // The saved device answer is what ProfileData reads to build the profile posts
+            string soapResponseFile = Path.Combine(Path.GetDirectoryName(App.NSTDataXML), scanner.IPAddress.Replace(":", ".") + "_SoapResponse.xml");
             if (soapResponse != null)
             {
-                soapResponse.Save(Path.Combine(Path.GetDirectoryName(App.NSTDataXML), scanner.IPAddress.Replace(":", ".") + "_SoapResponse.xml"));
+                soapResponse.Save(soapResponseFile);
+            }
+            else if (soapText != null)
+            {
+                File.WriteAllText(soapResponseFile, soapText, System.Text.Encoding.UTF8);
             }
 
             Scanner listed = _observableScannersList.FirstOrDefault(item => item.ID == oldId);
@@ -1084,6 +1101,12 @@ namespace NetworkScannerToolNew
                 {
                     return;
                 }
+                NSTData nstData = XmlHelper.DeserializeFromFileWithIPSyncObj(App.NSTDataXML, typeof(NSTData)) as NSTData;
+                if (nstData != null)
+                {
+                    nstData.AutoDetectConfig = autoDetectSettings.AutoDetectConfig;
+                    XmlHelper.SerializeToFileWithIPSyncObj(nstData, App.NSTDataXML);
+                }
 
                 isAutoDetectInProgress = true;
                 DisableScannerViewRightPanels();
@@ -1096,7 +1119,7 @@ namespace NetworkScannerToolNew
                     var result = await DoValidateOperation(mfp.IPAddress, false, mfp);
                     if (result != null)
                     {
-                        SaveScanner(result.Item1, null, result.Item3);
+                        SaveScanner(result.Item1, null, result.Item2, result.Item3);
                     }
                 }
                 EndAnimation();

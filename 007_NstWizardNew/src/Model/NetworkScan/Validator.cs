@@ -1228,7 +1228,8 @@ namespace NstWizardNew.Model.NetworkScan
             bool ret = false;
             try
             {
-                if ((XmlHelper.DeserializeFromFileWithIPSyncObj(App.NSTDataXML, typeof(NSTData)) as NSTData).ScannerData.Items.FirstOrDefault(item => item.ID == DeviceId) != null)
+                NSTData nstData = XmlHelper.DeserializeFromFileWithIPSyncObj(App.NSTDataXML, typeof(NSTData)) as NSTData;
+                if (nstData.ScannerData.Items.FirstOrDefault(item => item.ID == DeviceId) != null && !nstData.DeletedScanners.Items.Exists(item => item.ID == DeviceId))
                 {
                     ret = true;
                 }
