@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml;
@@ -93,6 +94,23 @@ namespace NetworkScannerTool.Tests
 
             Assert.Equal(new[] { "Scan(2).pdf", "Scan.pdf" }, Directory.GetFiles(Target).Select(Path.GetFileName).OrderBy(n => n).ToArray());
             Assert.True(File.Exists(kept));
+        }
+
+        [Fact]
+        public void NameOverrideWithThePanelsDefaultNamesScanByTodaysDate()
+        {
+            // What the profile page saves when the name panel was not opened: the culture's first date format
+            string format = new[] { 'd', 'D' }.SelectMany(CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns).First(p => !p.Contains("/"));
+            WriteSettings(flow =>
+            {
+                flow.OverrdScanfileName.Enabled = true;
+                flow.OverrdScanfileName.DateFormat.Enabled = true;
+                flow.OverrdScanfileName.DateFormat.Value = format;
+            });
+
+            Assert.True(Execute(Receive("a.pdf"), FlowId));
+
+            Assert.Equal(DateTime.Now.ToString(format) + ".pdf", Path.GetFileName(Assert.Single(Directory.GetFiles(Target))));
         }
 
         [Fact]

@@ -607,6 +607,7 @@ namespace NetworkScannerToolNew
                         foreach (var profile in App.DeletedProfiles)
                         {
                             deletedProfileList.Add(profile);
+                            nSTData.MyProfiles.Items.RemoveAll(item => item.Name == profile.Name);
                         }
                     }
                     XmlHelper.SerializeToFileWithIPSyncObj(nSTData, App.NSTDataXML);

@@ -613,6 +613,15 @@ namespace NetworkScannerToolNew
         private void LaunchProgramSelected(object sender)
         {
             LaunchApplicationsOptionsCtrl.ProgramFileTxtBox.Text = _launchPgm.AppPath;
+            if (_launchPgm.CmdArg.Type == 3)
+            {
+                LaunchApplicationsOptionsCtrl.CustomChkBox.IsChecked = true;
+            }
+            else
+            {
+                LaunchApplicationsOptionsCtrl.ImageChkBox.IsChecked = true;
+            }
+            LaunchApplicationsOptions.CmdArgumentType = _launchPgm.CmdArg.Type;
             LaunchApplicationsOptionsCtrl.CmdLineParamTxtBox.Text = _launchPgm.CmdArg.Value;
             ShowProfileOptionPanel(LaunchApplicationsOptionsCtrl);
         }
@@ -738,6 +747,16 @@ namespace NetworkScannerToolNew
                     return;
                 }
                 Profile profile = isEdit ? nstData.Profiles.Items.FirstOrDefault(item => item.Name == _profileName) : null;
+                Profile deleted = isEdit ? null : nstData.Profiles.Items.FirstOrDefault(item => item.Name == _profileName);
+                if (deleted != null)
+                {
+                    // A new profile under a deleted profile's name replaces the pending deletion
+                    nstData.Profiles.Remove(deleted);
+                    nstData.AvailableProfiles.Items.RemoveAll(item => item.Name == _profileName);
+                    nstData.MyProfiles.Items.RemoveAll(item => item.Name == _profileName);
+                    nstData.DeletedProfiles.Items.RemoveAll(item => item.Name == _profileName);
+                    App.DeletedProfiles.RemoveAll(item => item.Name == _profileName);
+                }
                 if (profile == null)
                 {
                     profile = new Profile();
@@ -765,6 +784,16 @@ namespace NetworkScannerToolNew
                 flow.LaunchPgm = _launchPgm;
                 flow.Ocr = _ocr;
                 flow.MoveToFolder = _moveToFolder;
+                if (_overrdScanfileName.Enabled && !_overrdScanfileName.DateFormat.Enabled && !_overrdScanfileName.CustomPrefix.Enabled)
+                {
+                    // The panel was not opened: its default, the first of the culture's date formats
+                    if (dateFormats.Count == 0)
+                    {
+                        LoadAcquireProperties();
+                    }
+                    _overrdScanfileName.DateFormat.Enabled = true;
+                    _overrdScanfileName.DateFormat.Value = dateFormats.Count > 0 ? dateFormats[0] : string.Empty;
+                }
                 flow.OverrdScanfileName = _overrdScanfileName;
                 flow.MoveToCPOFolder = _moveToCPOFolder;
                 if (_moveToCPOFolder.Enabled)
@@ -794,7 +823,10 @@ namespace NetworkScannerToolNew
                 }
                 App.SelectedProfile = profile;
                 ProfilesListItemListView.SelectedItem = profile;
-                AddDirtyProfile(profile.Name, isEdit ? ProfileOrCopierUserAction.Update : ProfileOrCopierUserAction.New);
+                if (profile.CheckedProfile)
+                {
+                    AddDirtyProfile(profile.Name, isEdit ? ProfileOrCopierUserAction.Update : ProfileOrCopierUserAction.New);
+                }
             }
             catch (Exception ex)
             {
@@ -869,7 +901,10 @@ namespace NetworkScannerToolNew
                     {
                         profile.DefaultProfile = isDefault;
                         App.SetasDefaultList.Add(new SetAsDefaultProfile() { ProfileName = profile.Name, profileStatus = isDefault });
-                        AddDirtyProfile(profile.Name, ProfileOrCopierUserAction.Update);
+                        if (profile.CheckedProfile)
+                        {
+                            AddDirtyProfile(profile.Name, ProfileOrCopierUserAction.Update);
+                        }
                     }
                 }
                 XmlHelper.SerializeToFileWithIPSyncObj(nstData, App.NSTDataXML);

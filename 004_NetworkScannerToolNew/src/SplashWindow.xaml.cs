@@ -4,7 +4,8 @@ using System.Windows.Interop;
 namespace NetworkScannerToolNew
 {
     /// <summary>
-    /// Start window: runs the licence check, then opens MainWindow or ends the program.
+    /// Start window: runs the licence check, then opens MainWindow or ends the program
+    /// (in uninstall mode it only closes itself).
     /// </summary>
     public partial class SplashWindow : Window
     {
@@ -15,6 +16,12 @@ namespace NetworkScannerToolNew
 
         private async void SplashWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            if (App.ApplicationMode == "cmd")
+            {
+                // Uninstall: the profile deletes run on, and end the program when their window closes
+                Close();
+                return;
+            }
             bool licensed = LicenseValidation.GetLicenseStatus(App.APP_NETWORKSCANNERTOOL) == 1;
             if (!licensed && App.launchLicenseDlg)
             {
