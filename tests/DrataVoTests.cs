@@ -114,6 +114,16 @@ namespace NetworkScannerTool.Tests
         }
 
         [Fact]
+        public void PdfOptimisingFlowStillPutsScanInItsTargetFolder()
+        {
+            WriteSettings(flow => flow.OptimizeWebView.Enabled = true);
+
+            Execute(Receive("a.pdf"), FlowId);
+
+            Assert.True(File.Exists(Path.Combine(Target, "a.pdf")));
+        }
+
+        [Fact]
         public void ZipRoundTripKeepsJapaneseFileNames()
         {
             string source = Path.Combine(home, "src"), zip = Path.Combine(home, "a.zip"), output = Path.Combine(home, "out");

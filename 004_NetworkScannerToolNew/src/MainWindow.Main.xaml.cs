@@ -1285,6 +1285,7 @@ namespace NetworkScannerToolNew
                 {
                     ScanImpl.FTPPort = config.nstConfig.RemoteScanFTPPort;
                 }
+                App.ReceivedFiles.Clear();
                 if (scanImpl == null)
                 {
                     scanImpl = new ScanImpl();

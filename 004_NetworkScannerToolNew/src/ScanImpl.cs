@@ -80,6 +80,7 @@ namespace NetworkScannerToolNew
                         IPEndPoint ep = new IPEndPoint(IPAddress.Parse(validHostIP), FTPPort);
                         _listener = new Socket(ep.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                         _listener.Bind(ep);
+                        FTPPort = ((IPEndPoint)_listener.LocalEndPoint).Port;
                         _listener.Listen(100);
                         currentAynchResult = _listener.BeginAccept(AcceptReceiveDataCallback, _listener);
                         FTPstaus = status.started;

@@ -334,8 +334,8 @@ namespace NetworkScannerToolNew.Color_Schemes
                         }
                     }
 
-                    //5.0 folder - ALL files but TimeStamp files
-                    string commonAppDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "ExampleVendor\\NST\\5.0");
+                    //2.0.10 data folder - ALL files but TimeStamp files
+                    string commonAppDataFolder = FileHelper.GetNstAppDataPath("2.0.10", "", false);
                     if (Directory.Exists(commonAppDataFolder))
                     {
                         string[] AppDataFolder = Directory.GetFiles(commonAppDataFolder, "*");
@@ -357,7 +357,7 @@ namespace NetworkScannerToolNew.Color_Schemes
 
 
                     //All files in the local NST folder
-                    string localAppDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ExampleVendor\\NST");
+                    string localAppDataFolder = FileHelper.GetNstLocalAppDataPath();
                     if (Directory.Exists(localAppDataFolder))
                     {
                         string[] Files = Directory.GetFiles(localAppDataFolder, "*", System.IO.SearchOption.AllDirectories);

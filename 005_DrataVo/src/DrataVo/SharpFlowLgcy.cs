@@ -90,6 +90,7 @@ namespace DrataVo
             public bool _bRenameFiles { get; set; }
             public bool _bLaunchProgram { get; set; }
             public bool _bSendEmail { get; set; }
+            public bool _bOptimizeWebView { get; set; }
 
             public string strTemporaryPath { get; set; }
             public string strOriginalPath { get; set; }
@@ -228,6 +229,7 @@ namespace DrataVo
                         threadParam._bEnhImage = flow.EnhanceImage.Enabled;
                         threadParam._bLaunchProgram = flow.LaunchPgm.Enabled;
                         threadParam._bSendEmail = flow.SendEmail.Enabled;
+                        threadParam._bOptimizeWebView = flow.OptimizeWebView.Enabled;
                         threadParam._bRenameFiles = flow.OverrdScanfileName.Enabled;
                         threadParam._bMoveToCPOFolder = flow.MoveToCPOFolder.Enabled;
 
@@ -1250,6 +1252,12 @@ namespace DrataVo
                         UpdateDefProfileScanDetailsXmlFile(_strProcessedScanFile, lpThreadParam.strProfileName);
 
                     }
+                }
+
+                // The scan in its final place is optimised for fast web view
+                if (lpThreadParam._bOptimizeWebView)
+                {
+                    new OptimizePDF().SaveAsLinearizedPDF(strScannedImageFileName);
                 }
 
                 autoRTEventProcessScan.Set();
