@@ -75,7 +75,7 @@ namespace ProfileOperations
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(text2);
 				httpWebRequest.Method = "GET";
 				httpWebRequest.ContentType = "application/x-www-form-urlencoded";
-				httpWebRequest.Accept = "Accept=text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
+				httpWebRequest.Accept = "text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
 				httpWebRequest.Headers.Add("X-SC-PROFILE", "NO-ALERT");
 				httpWebRequest.KeepAlive = false;
 				httpWebRequest.Timeout = this.TimeOutValue;

@@ -126,7 +126,7 @@ namespace NstWizardNew.Model.NetworkScan
                 HttpWebRequest objHttpWebRequest = (HttpWebRequest)WebRequest.Create(URL);
                 objHttpWebRequest.Method = "GET";
                 objHttpWebRequest.ContentType = "application/x-www-form-urlencoded";
-                objHttpWebRequest.Accept = @"Accept=text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
+                objHttpWebRequest.Accept = @"text/html,application/xhtml+xml,application/xml;q=0.9,*/*;q=0.8";
                 objHttpWebRequest.Headers.Add("X-SC-PROFILE", "NO-ALERT");
                 objHttpWebRequest.KeepAlive = false;
                 objHttpWebRequest.Timeout = TimeOutValue;
