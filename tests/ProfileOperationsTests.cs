@@ -16,6 +16,7 @@ namespace NetworkScannerTool.Tests
         readonly StubScanner stub = new StubScanner();
         string NstDataXml => FileHelper.GetNstAppDataPath("2.0.10", "NSTData.xml", true);
         int model = 1;
+        string password = "pw&1";
 
         public ProfileOperationsTests()
         {
@@ -34,7 +35,7 @@ namespace NetworkScannerTool.Tests
         void WriteNstData(params Tuple<string, bool, string[]>[] scanners)
         {
             var nst = new NSTData();
-            nst.Service.Users.Add(new User { ID = "u1", Name = "scan", Password = "pw&1" });
+            nst.Service.Users.Add(new User { ID = "u1", Name = "scan", Password = password });
             nst.Service.ActiveFTPUsers = "u1";
             foreach (Tuple<string, bool, string[]> s in scanners)
             {
@@ -70,6 +71,17 @@ namespace NetworkScannerTool.Tests
             ProfileInfo[] entries = Saved[0].ProfileData.Items.ToArray();
             Assert.Equal(new[] { "A", "B" }, entries.Select(e => e.Name));
             Assert.All(entries, e => { Assert.Equal("Noop", e.OpCode); Assert.True(e.PostStatus); Assert.Equal(0, e.SaveError); });
+        }
+
+        [Fact]
+        public void PasswordIsSentUrlEncoded()
+        {
+            password = "p+w%1";
+            WriteNstData(Tuple.Create("127.0.0.1", false, new[] { "A:Add" }));
+
+            new ProfileOperation().DoProfileOperationPeriodicAndAuto(true);
+
+            Assert.Contains("ggt_textbox(17)=p%2Bw%251&action=desksubmitbtn", stub.Profiles["A"]);
         }
 
         [Fact]

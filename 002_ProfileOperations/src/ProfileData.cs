@@ -347,13 +347,13 @@ namespace ProfileOperations
                         case ProfileOpCode.Add:
                             sReturnPostData = "ggt_textbox(4)=" + EncodedProfileName + "&" + "ggt_textbox(5)=" + EncodedInitial + "&" +
                             "ggt_textbox(11)=" + processDir + "&" + "ggt_textbox(9)=" + hostAddress + "&" +
-                            "ggt_textbox(10)=" + portNumber + "&" + "ggt_textbox(16)=" + username + "&" + "ggt_textbox(17)=" + password + "&" + "action=desksubmitbtn";
+                            "ggt_textbox(10)=" + portNumber + "&" + "ggt_textbox(16)=" + username + "&" + "ggt_textbox(17)=" + EncodedPassword + "&" + "action=desksubmitbtn";
                             break;
 
                         case ProfileOpCode.Update:
                             sReturnPostData = "ggt_textbox(4)=" + EncodedProfileName + "&" + "ggt_textbox(5)=" + EncodedInitial + "&" +
                             "ggt_textbox(11)=" + processDir + "&" + "ggt_textbox(9)=" + hostAddress + "&" +
-                            "ggt_textbox(10)=" + portNumber + "&" + "ggt_textbox(16)=" + username + "&" + "ggt_textbox(17)=" + password + "&" + "action=desksubmitbtn";
+                            "ggt_textbox(10)=" + portNumber + "&" + "ggt_textbox(16)=" + username + "&" + "ggt_textbox(17)=" + EncodedPassword + "&" + "action=desksubmitbtn";
                             break;
 
                         case ProfileOpCode.Delete:
@@ -467,7 +467,10 @@ namespace ProfileOperations
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.Headers["Accept-Language"] = "en-US";
                 request.Headers["SOAPAction"] = "POST";
-                request.GetRequestStream().Write(postBytes, 0, postBytes.Length);
+                using (Stream requestStream = request.GetRequestStream())
+                {
+                    requestStream.Write(postBytes, 0, postBytes.Length);
+                }
                 using (var webResponse = request.GetResponse())
                 {
                     using (StreamReader readerResponse = new StreamReader(webResponse.GetResponseStream(), Encoding.UTF8))
@@ -576,11 +579,12 @@ namespace ProfileOperations
                     sTargetUrl = string.Format("{0}[{1}]", "https://", ipAddress);
                 }
                 HttpWebRequest req = (HttpWebRequest)HttpWebRequest.Create(sTargetUrl);
-                HttpWebResponse res = (HttpWebResponse)req.GetResponse();
-
-                if (res.StatusCode == HttpStatusCode.OK)
+                using (HttpWebResponse res = (HttpWebResponse)req.GetResponse())
                 {
-                    bStatus = true;
+                    if (res.StatusCode == HttpStatusCode.OK)
+                    {
+                        bStatus = true;
+                    }
                 }
             }
             catch (Exception ex)
@@ -1099,7 +1103,7 @@ namespace ProfileOperations
             nCount = ct_CharSetTbl_ISO_8859_1.Count();
             for (int nPos = 0; nPos < nCount; nPos++)
             {
-                if (code.Contains(ct_CharSetTbl_ISO_8859_1[nPos]))
+                if (code.Contains(ct_CharSetTbl_ISO_8859_1[nPos]) && !ct_CharSetTbl_ISO_8859_15.Any(s => code.Contains(s)))
                 {
                     return 28591;
                 }
