@@ -150,6 +150,7 @@ namespace ProfileOperations.ScannerCommunication
             // switches back to the show label.
             BaseGrid.Height = 150;
             this.Height = 150;
+            DetailsRow.Height = GridLength.Auto;
             ProfileScannerListGrid.Visibility = Visibility.Collapsed;
             ShowDetailsExpander.Header = Localization.Resources.ShowDetailsText;
         }
