@@ -476,6 +476,7 @@ namespace NetworkScannerToolNew
             // This list must match the one in ProfileNameTxtBox_PreviewInput and the characters
             // shown in its warning message, or typing and pasting will disagree.
             char[] specialCharacters = new char[] { '#', '!', '\\', '?', '<', '>', '"', '&', '/', ':', ';', '|', '*', ',', '\'' };
+            int index = 0;
             foreach (var chars in textBox.Text.ToCharArray())
             {
                 // Char.IsSeparator is true for space, line and paragraph separators; the inner
@@ -494,12 +495,16 @@ namespace NetworkScannerToolNew
                     }
                     else
                     {
-                        // Each removed character moves the caret one place left, wherever it was;
+                        // Each removed character before the caret moves the caret one place left;
                         // for example "a#b c" with the caret at 5 becomes "ab c" with the caret at
                         // 4.
-                        selStart--;
+                        if (index < textBox.SelectionStart)
+                        {
+                            selStart--;
+                        }
                     }
                 }
+                index++;
             }
 
             // Detaching first stops the Text assignment below from raising TextChanged again and
