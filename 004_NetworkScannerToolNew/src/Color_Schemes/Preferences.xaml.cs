@@ -117,19 +117,28 @@ namespace NetworkScannerToolNew.Color_Schemes
                 MainWindow mainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
                 mainWindow.GetAutoHideOption();
                 NstConfigEntry cfg = (NstConfigEntry)SerializeManager.XmlHelper.DeserializeFromFileWithIPSyncObj(App.NstConfigXML, typeof(NstConfigEntry));               
-                cfg.ThemeIndex = selectedIndex.ToString();
-                cfg.IsCPOEnabled = CPOSettingsCheckBox.IsChecked.ToString();
-                App.config = cfg;
-                App.ThemeIndex = Convert.ToInt16(selectedIndex.ToString());
-                App.IsCPOEnabled = CPOSettingsCheckBox.IsChecked;
-
-                //Days limit
-                if (String.IsNullOrEmpty(DaysLimitTextBox.Text) || String.IsNullOrWhiteSpace(DaysLimitTextBox.Text) || DaysLimitTextBox.Text.Equals("0"))
+                if (cfg != null)
                 {
-                    DaysLimitTextBox.Text = "7";
+                    cfg.ThemeIndex = selectedIndex.ToString();
+                    cfg.IsCPOEnabled = CPOSettingsCheckBox.IsChecked.ToString();
+                    App.config = cfg;
+                    App.ThemeIndex = Convert.ToInt16(selectedIndex.ToString());
+                    App.IsCPOEnabled = CPOSettingsCheckBox.IsChecked;
+
+                    //Days limit
+                    if (String.IsNullOrEmpty(DaysLimitTextBox.Text) || String.IsNullOrWhiteSpace(DaysLimitTextBox.Text) || DaysLimitTextBox.Text.Equals("0"))
+                    {
+                        DaysLimitTextBox.Text = "7";
+                    }
+                    short daysLimit;
+                    if (!Int16.TryParse(DaysLimitTextBox.Text, out daysLimit))
+                    {
+                        DaysLimitTextBox.Text = "7";
+                        daysLimit = 7;
+                    }
+                    cfg.nstConfig.ScanNotifier.DisplayNotifierLimitInDays = daysLimit;
+                    SerializeManager.XmlHelper.SerializeToFileWithIPSyncObj(cfg, App.NstConfigXML);
                 }
-                cfg.nstConfig.ScanNotifier.DisplayNotifierLimitInDays = Convert.ToInt16(DaysLimitTextBox.Text);
-                SerializeManager.XmlHelper.SerializeToFileWithIPSyncObj(cfg, App.NstConfigXML);
 
                 GAUpdateThemeColor();
                 GAUpdateFMLimit();
@@ -165,19 +174,28 @@ namespace NetworkScannerToolNew.Color_Schemes
                 MainWindow mainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
                 mainWindow.GetAutoHideOption();
                 NstConfigEntry cfg = (NstConfigEntry)SerializeManager.XmlHelper.DeserializeFromFileWithIPSyncObj(App.NstConfigXML, typeof(NstConfigEntry));
-                cfg.ThemeIndex = selectedIndex.ToString();
-
-                cfg.IsCPOEnabled = CPOSettingsCheckBox.IsChecked.ToString();
-                App.config = cfg;
-                App.ThemeIndex = Convert.ToInt16(selectedIndex.ToString());
-                App.IsCPOEnabled = CPOSettingsCheckBox.IsChecked;
-                //Days limit
-                if (String.IsNullOrEmpty(DaysLimitTextBox.Text) || String.IsNullOrWhiteSpace(DaysLimitTextBox.Text) || DaysLimitTextBox.Text.Equals("0"))
+                if (cfg != null)
                 {
-                    DaysLimitTextBox.Text = "7";
+                    cfg.ThemeIndex = selectedIndex.ToString();
+
+                    cfg.IsCPOEnabled = CPOSettingsCheckBox.IsChecked.ToString();
+                    App.config = cfg;
+                    App.ThemeIndex = Convert.ToInt16(selectedIndex.ToString());
+                    App.IsCPOEnabled = CPOSettingsCheckBox.IsChecked;
+                    //Days limit
+                    if (String.IsNullOrEmpty(DaysLimitTextBox.Text) || String.IsNullOrWhiteSpace(DaysLimitTextBox.Text) || DaysLimitTextBox.Text.Equals("0"))
+                    {
+                        DaysLimitTextBox.Text = "7";
+                    }
+                    short daysLimit;
+                    if (!Int16.TryParse(DaysLimitTextBox.Text, out daysLimit))
+                    {
+                        DaysLimitTextBox.Text = "7";
+                        daysLimit = 7;
+                    }
+                    cfg.nstConfig.ScanNotifier.DisplayNotifierLimitInDays = daysLimit;
+                    SerializeManager.XmlHelper.SerializeToFileWithIPSyncObj(cfg, App.NstConfigXML);
                 }
-                cfg.nstConfig.ScanNotifier.DisplayNotifierLimitInDays = Convert.ToInt16(DaysLimitTextBox.Text);
-                SerializeManager.XmlHelper.SerializeToFileWithIPSyncObj(cfg, App.NstConfigXML);
             }
 
             Storyboard storyboard1 = TryFindResource("UnloadAnimation") as Storyboard;
@@ -314,6 +332,7 @@ namespace NetworkScannerToolNew.Color_Schemes
                         if (p.ProcessName == "FTPServer")
                         {
                             p.Kill();
+                            p.WaitForExit();
                             LogUtility.Logger.WriteLog("Terminated process " + p.ProcessName, "RestoreToDefaultSettingClicked()");
 
                             string message = "Terminated process " + p.ProcessName + " - NST Restore to Default Settings executed"; ;
@@ -327,6 +346,7 @@ namespace NetworkScannerToolNew.Color_Schemes
                         if (p.ProcessName == "FolderMonitor")
                         {
                             p.Kill();
+                            p.WaitForExit();
                             LogUtility.Logger.WriteLog("Terminated process " + p.ProcessName, "RestoreToDefaultSettingClicked()");
 
                             string message = "Terminated process " + p.ProcessName + " - NST Restore to Default Settings executed";
