@@ -102,6 +102,11 @@ namespace NetworkScannerToolNew.Common
                                 LogUtility.Logger.WriteLog(ex.Message, "IsReadPermitted");
                             }
 
+                            if (directorySecurity == null)
+                            {
+                                return bRead;
+                            }
+
                             AuthorizationRuleCollection authorizationRuleCollection = directorySecurity.GetAccessRules(true, true, typeof(SecurityIdentifier));
 
                             foreach (FileSystemAccessRule accessRule in authorizationRuleCollection)
