@@ -73,6 +73,7 @@ namespace NetworkScannerToolNew
             {
                 MonitorFolderTxtBox.Text = selectedFolderPath.SelectedPath;
             }
+            selectedFolderPath.Dispose();
         }
 
         /// <summary>
@@ -154,7 +155,7 @@ namespace NetworkScannerToolNew
                     var strFileDirectory = string.Empty;
                     var strFileExt = string.Empty;
 
-                    if (-1 != targetPath.IndexOf((@":\")))
+                    if (-1 != targetPath.IndexOf((@"\")))
                     {
                         //It is File Path
                         strFileDirectory = Path.GetDirectoryName(targetPath); //Note: it will return drive letter for drive case
