@@ -437,7 +437,15 @@ namespace LandeRix.PInvoke_Native
 
             using (Ping pingSender = new Ping())
             {
-                PingReply reply = pingSender.Send(pathInfo.Host, 1000);
+                PingReply reply;
+                try
+                {
+                    reply = pingSender.Send(pathInfo.Host, 1000);
+                }
+                catch (PingException)
+                {
+                    return false;
+                }
                 if (reply.Status != IPStatus.Success)
                 {
                     return false;
