@@ -453,6 +453,7 @@ namespace NetworkScannerToolNew
             catch (Exception ex)
             {
                 LogUtility.Logger.WriteLog(ex.Message, "SaveFolderMonitorProfile");
+                throw;
             }
         }
 
@@ -485,7 +486,7 @@ namespace NetworkScannerToolNew
                             {
                                 FolderMonitoringUser ftpUser = folderMonitoringUsers[i];
 
-                                if (ftpUser.Suffix <= 999)
+                                if (ftpUser.Suffix < 999)
                                     ftpUser.Suffix += 1;
                                 else
                                     ftpUser.Suffix = 1;
