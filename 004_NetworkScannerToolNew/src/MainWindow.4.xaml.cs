@@ -641,6 +641,7 @@ namespace NetworkScannerToolNew
         private void BtnHideAdvancedSettings_Click(object sender, RoutedEventArgs e)
         {
             Storyboard advanced = this.FindResource("sbHideAdvanced") as Storyboard;
+            advanced.Completed -= new EventHandler(sb_Completed);
             advanced.Completed += new EventHandler(sb_Completed);
             advanced.Begin(ShowAdvancedSettingsPanel);
             _isAdvancedDisplayed = false;
