@@ -211,9 +211,9 @@ namespace NetworkScannerToolNew
                             graph.DrawImage(img, 0, 0, newwidth, newheight);
                             using (Stream outStream = new MemoryStream())
                             {
-                                outStream.Position = 0;
                                 resizeimg.Save(outStream, System.Drawing.Imaging.ImageFormat.Png);
-                                bmpImage.DecodePixelHeight = 90;
+                                outStream.Position = 0;
+                                bmpImage.DecodePixelHeight = newheight;
                                 bmpImage.BeginInit();
                                 bmpImage.StreamSource = outStream;
                                 bmpImage.CreateOptions = BitmapCreateOptions.PreservePixelFormat;
@@ -341,9 +341,11 @@ namespace NetworkScannerToolNew
                 if (!string.IsNullOrEmpty(hostIP))
                 {
                     IPEndPoint ipendpoint = new IPEndPoint(IPAddress.Parse(hostIP), freeport);
-                    Socket ipsocket = new Socket(ipendpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
-                    ipsocket.Bind(ipendpoint);
-                    ipsocket.Dispose();
+                    using (Socket ipsocket = new Socket(ipendpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
+                    {
+                        ipsocket.Bind(ipendpoint);
+                        ipsocket.Dispose();
+                    }
                 }
                 return true;
             }
