@@ -188,7 +188,7 @@ namespace NetworkScannerToolNew
                     GridView gridview = ProfilesListItemListView.View as GridView;
                     gridview.ColumnHeaderContainerStyle = this.FindResource("HeaderStyle") as Style;
 
-                    GridView gridVie3w = ProfilesListItemListView.View as GridView;
+                    GridView gridVie3w = ScannersListItemListView.View as GridView;
                     gridVie3w.ColumnHeaderContainerStyle = this.FindResource("HeaderStyle") as Style;
                 }
                 else
@@ -204,7 +204,7 @@ namespace NetworkScannerToolNew
                     GridView gridview = ProfilesListItemListView.View as GridView;
                     gridview.ColumnHeaderContainerStyle = this.FindResource("HideHeaderStyle") as Style;
 
-                    GridView gridVie3w = ProfilesListItemListView.View as GridView;
+                    GridView gridVie3w = ScannersListItemListView.View as GridView;
                     gridVie3w.ColumnHeaderContainerStyle = this.FindResource("HideHeaderStyle") as Style;
                 }
 
@@ -301,9 +301,11 @@ namespace NetworkScannerToolNew
                 {
                     try
                     {
-                        Process process = new Process();
-                        process.StartInfo.FileName = strPath;
-                        process.Start();
+                        using (Process process = new Process())
+                        {
+                            process.StartInfo.FileName = strPath;
+                            process.Start();
+                        }
                     }
                     catch (Exception ex2)
                     {
@@ -349,7 +351,7 @@ namespace NetworkScannerToolNew
                         if (prevScanner != null && currScanner != null
                             && currScanner.Items.Count > 0 && prevScanner.Items.Count > 0)
                         {
-                            for (int iIndex = 0; iIndex < prevScanner.Count; ++iIndex)
+                            for (int iIndex = 0; iIndex < prevScanner.Count && iIndex < currScanner.Count; ++iIndex)
                             {
                                 prevScanner[iIndex].Blocked = currScanner[iIndex].Blocked;
                                 prevScanner[iIndex].AllowAccessStatus = currScanner[iIndex].AllowAccessStatus;
@@ -718,7 +720,7 @@ namespace NetworkScannerToolNew
                         else
                             message = string.Format(Localization.Resources.CopierUnableToUpdateText, string.Empty);
 
-                        _validatorMessages.SetMessageForDialogue(message, Localization.Resources.DeviceIsNotValidText);
+                        _validatorMessages.SetMessageForDialogue(message, string.Format(Localization.Resources.DeviceIsNotValidText, IPAddress));
                         _validatorMessages.ShowDialog();
 
                         return null;
