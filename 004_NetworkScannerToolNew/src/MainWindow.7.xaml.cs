@@ -32,7 +32,14 @@ namespace NetworkScannerToolNew
                     _isRemoteScanExecuted = false;
                     for (int i = 0; i < App.ReceivedFiles.Count; i++)
                     {
-                        System.IO.File.Delete(App.ReceivedFiles[i]);
+                        try
+                        {
+                            System.IO.File.Delete(App.ReceivedFiles[i]);
+                        }
+                        catch (Exception ex)
+                        {
+                            LogUtility.Logger.WriteLog(ex.Message, "DeleteRemoteScannedFileConfirmation");
+                        }
                     }
                     App.ReceivedFiles.Clear();
                     Close();
@@ -286,27 +293,30 @@ namespace NetworkScannerToolNew
                 List<object> arguments = e.Argument as List<object>;
                 Scanner scanner = arguments[0] as Scanner;
                 Scanner.ScannerStatus status = (Scanner.ScannerStatus)arguments[1];
-                Scanner disabledScanner = _observableScannersList.FirstOrDefault(item => item.IPAddress == scanner.IPAddress);
-                if (disabledScanner != null && disabledScanner.ScannerStatusInfo != status)
+                Dispatcher.Invoke(new Action(() =>
                 {
-                    // NST has changed the behaviour of prob power limit check. 
-                    // Now it will trigger everytime a copier goes to sleep mode.
-                    if ((disabledScanner.ScannerStatusInfo == Scanner.ScannerStatus.Offline) && (status == Scanner.ScannerStatus.CommunicationError))
+                    Scanner disabledScanner = _observableScannersList.FirstOrDefault(item => item.IPAddress == scanner.IPAddress);
+                    if (disabledScanner != null && disabledScanner.ScannerStatusInfo != status)
                     {
-                        // Copier is not disabled yet, but probe is holding the power to copier
-                        // hence sharpdesk thought copier is still up while it went to sleep already
-                        // we don't discard this copier and also will not disable as well
-                        disabledScanner.CurrentProfileFailTime = scanner.CurrentProfileFailTime;
-                        disabledScanner.InitialProfileFailTime = scanner.InitialProfileFailTime;
-                        disabledScanner.ProfileFailCount = scanner.ProfileFailCount;
+                        // NST has changed the behaviour of prob power limit check. 
+                        // Now it will trigger everytime a copier goes to sleep mode.
+                        if ((disabledScanner.ScannerStatusInfo == Scanner.ScannerStatus.Offline) && (status == Scanner.ScannerStatus.CommunicationError))
+                        {
+                            // Copier is not disabled yet, but probe is holding the power to copier
+                            // hence sharpdesk thought copier is still up while it went to sleep already
+                            // we don't discard this copier and also will not disable as well
+                            disabledScanner.CurrentProfileFailTime = scanner.CurrentProfileFailTime;
+                            disabledScanner.InitialProfileFailTime = scanner.InitialProfileFailTime;
+                            disabledScanner.ProfileFailCount = scanner.ProfileFailCount;
+                        }
+                        else if ((disabledScanner.ScannerStatusInfo == Scanner.ScannerStatus.Blocked) && (status == Scanner.ScannerStatus.CommunicationError))
+                        {
+                            disabledScanner.AllowAccessStatus = true;
+                            disabledScanner.Blocked = false;
+                        }
+                        disabledScanner.ScannerStatusInfo = status;
                     }
-                    else if ((disabledScanner.ScannerStatusInfo == Scanner.ScannerStatus.Blocked) && (status == Scanner.ScannerStatus.CommunicationError))
-                    {
-                        disabledScanner.AllowAccessStatus = true;
-                        disabledScanner.Blocked = false;
-                    }
-                    disabledScanner.ScannerStatusInfo = status;
-                }
+                }));
             }
             catch (Exception ex)
             {
