@@ -74,6 +74,7 @@ namespace NetworkScannerToolNew {
 
                         } catch (Exception saveFile) {
                             LogUtility.Logger.WriteLog(saveFile.Message, "Exception while moving files-RemoteScan_JobSaveTo()");
+                            throw;
                         }
                     }
                     _isRemoteScanExecuted = false;
@@ -148,6 +149,7 @@ namespace NetworkScannerToolNew {
                     } catch (Exception move) {
 
                         LogUtility.Logger.WriteLog(move.Message, "ExecuteScan_Click");
+                        throw;
                     }
                 }
                 System.Threading.Thread.Sleep(200);
@@ -310,6 +312,7 @@ namespace NetworkScannerToolNew {
         private void Window_PreviewKeyDown(object sender, System.Windows.Input.KeyEventArgs e) {
             //DR-16367 -  User is  able to open file location using ( Ctrl + Alt + Pht Sc ) and ( Shft + Alt + Pht Sc). Fix start
             if ((Keyboard.Modifiers == (ModifierKeys.Control | ModifierKeys.Alt))
+                || (Keyboard.Modifiers == (ModifierKeys.Shift | ModifierKeys.Alt))
                 || (Keyboard.Modifiers == ModifierKeys.Alt)) {
                 e.Handled = true;
             }
