@@ -26,10 +26,12 @@ namespace NetworkScannerToolNew
             set { SetValue(OwnerWindowProperty, value); }
         }
         public Boolean SetPostionScreen = true;
+        private MessageWindowButton _buttonType;
 
         public MessageWindow(string messageBoxText, string caption, MessageWindowButton button, MessageWindowImage icon, Boolean isCustom = false, string ButtonText1 = "", string ButtonText2 = "", string ButtonText3 = "", Boolean IsSetPostionScreen = true)
         {
             SetPostionScreen = IsSetPostionScreen;
+            _buttonType = button;
             
             InitializeComponent();
             if (IsSetPostionScreen)
@@ -172,7 +174,8 @@ namespace NetworkScannerToolNew
             MessageWindow mb = new MessageWindow(messageBoxText, caption, button, icon, isCustomButton, customButtonText1, customButtonText2, customButtonText3, IsSetPostionScreen);
             try
             {
-                mb.WindowStartupLocation = pos;
+                if (mb.WindowStartupLocation != WindowStartupLocation.Manual)
+                    mb.WindowStartupLocation = pos;
                 if (width != 0)
                 {
                     mb.MessageTxtBlk.Width = mb.MessageTxtBlk.Width + (width - mb.Width);
@@ -217,7 +220,7 @@ namespace NetworkScannerToolNew
 
         private void OKBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (OKBtn.Content.Equals(Localization.Resources.YesText) || OKBtn.Content.Equals(Localization.Resources.UpdateText))
+            if (OKBtn.Content.Equals(Localization.Resources.YesText) || OKBtn.Content.Equals(Localization.Resources.UpdateText) || _buttonType == MessageWindowButton.YesNo || _buttonType == MessageWindowButton.YesNoCancel || _buttonType == MessageWindowButton.UpdateDontUpdate)
             {
                 mwResult = MessageWindowResult.Yes;
             }
@@ -262,7 +265,7 @@ namespace NetworkScannerToolNew
 
         private void Btn2_Click(object sender, RoutedEventArgs e)
         {
-            if (Btn2.Content.Equals(Localization.Resources.NoText))
+            if (Btn2.Content.Equals(Localization.Resources.NoText) || _buttonType == MessageWindowButton.YesNo || _buttonType == MessageWindowButton.YesNoCancel || _buttonType == MessageWindowButton.UpdateDontUpdate)
             {
                 mwResult = MessageWindowResult.No;
             }
