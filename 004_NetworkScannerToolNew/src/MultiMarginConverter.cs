@@ -37,7 +37,7 @@ namespace NetworkScannerToolNew
 
             catch
             {
-                return Visibility.Collapsed;
+                return DependencyProperty.UnsetValue;
 
             }
         }
