@@ -486,7 +486,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 else
                 {
                     UseOCRToggle.IsChecked = false;
-                    EnableOCRFeatures(true, 0.5);
+                    EnableOCRFeatures(false, 0.5);
                 }
                 if (instance.CorrectImageRotation)
                     DetectOriginalToggle.IsChecked = true;
@@ -522,14 +522,14 @@ namespace NetworkScannerToolNew.RemoteScan
                         UseOCRToggle.IsEnabled = false;
                         UseOCRToggle.Opacity = 0.5;
                         OCRTxtBlk.Opacity = 0.5;
-                        EnableOCRFeatures(true, 0.5);
+                        EnableOCRFeatures(false, 0.5);
                         break;
                     case @"tiff":
                         UseOCRToggle.IsChecked = false;
                         UseOCRToggle.IsEnabled = false;
                         UseOCRToggle.Opacity = 0.5;
                         OCRTxtBlk.Opacity = 0.5;
-                        EnableOCRFeatures(true, 0.5);
+                        EnableOCRFeatures(false, 0.5);
                         break;
                     case @"docx":
                         UseOCRToggle.IsChecked = true;
