@@ -1103,6 +1103,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 case "nl-NL":
                 case "de-DE":
                 case "nl":
+                case "de":
                     BtnCancel.Width = Double.NaN;
                     break;
                 case "ru-RU":
