@@ -164,7 +164,7 @@ namespace NetworkScannerToolNew.RemoteScan
             }
 
             List<SizeItem> listitems = new List<SizeItem>();
-            // The highlighted row gets a white background with white text, and other rows have no
+            // The highlighted row gets a white background with black text, and other rows have no
             // background and black text. Every control type matches by key here, including send
             // size.
             SolidColorBrush isSelectedColor = new SolidColorBrush(System.Windows.Media.Colors.White);
@@ -178,7 +178,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 {
                     objItem.isChecked = true;
                     objItem.selectionColor = color;
-                    objItem.textColor = new SolidColorBrush(System.Windows.Media.Colors.White);
+                    objItem.textColor = new SolidColorBrush(System.Windows.Media.Colors.Black);
                     SelectIndex = count;
                     this._selectedItem = objItem;
                 }
