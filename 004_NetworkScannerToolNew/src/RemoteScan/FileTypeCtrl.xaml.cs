@@ -108,6 +108,10 @@ namespace NetworkScannerToolNew.RemoteScan
             {
                 Add("JPEG");
             }
+            else
+            {
+                Remove("JPEG");
+            }
             if (options.ContainsKey("pdfa_1a"))
             {
                 Add("PDF/A-1a");
