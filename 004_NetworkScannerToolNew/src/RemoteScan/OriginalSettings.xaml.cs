@@ -107,6 +107,7 @@ namespace NetworkScannerToolNew.RemoteScan
 
         private async void UpdateDetectedPaperSize()
         {
+            bool lockHeld = false;
             try
             {
                 var DetectedSize = Localization.Resources.tbCurrentDetectedSize;
@@ -114,6 +115,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 if ("auto".Equals(ins.OriginalSize))
                 {
                     await m_lockSession.WaitAsync();
+                    lockHeld = true;
                     if (!"unknown".Equals(ins.FeederDetectSize) && !"JAM".Equals(ins.FeederDetectSize))
                     {
                         DetectedSize = ins.FeederDetectSize;
@@ -122,6 +124,7 @@ namespace NetworkScannerToolNew.RemoteScan
                     {
                         DetectedSize = ins.PlatenDetectSize;
                     }
+                    lockHeld = false;
                     m_lockSession.Release();
                     tbCurrentDetectedSize.Opacity = 1;
                 }
@@ -144,7 +147,10 @@ namespace NetworkScannerToolNew.RemoteScan
             catch (Exception ex)
             {
                 LogUtility.Logger.WriteLog(ex.Message, "UpdateDetectedPaperSize");
-                m_lockSession.Release();
+                if (lockHeld)
+                {
+                    m_lockSession.Release();
+                }
             }
         }
 
@@ -429,7 +435,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 UpdateDetectedPaperSize();
                 EnableSaveSizeTempCtrl();
                 txtOriginalSize.Content = PaperSize.OriginalSizeDisplayBuf;
-                if (txtOriginalSize.Content == "auto")
+                if ("auto".Equals(txtOriginalSize.Content))
                 {
                     txtOriginalSize.Content = Localization.Resources.auto;
                 }
@@ -503,7 +509,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 uiTable.TryGetValue(PaperSize.SendSizeDisplayBuf, out buf);
                 txtSaveSize.Content = buf == null ? PaperSize.SendSizeDisplayBuf : buf;
 
-                if (txtSaveSize.Content == "auto" || string.Empty == txtSaveSize.Content)
+                if ("auto".Equals(txtSaveSize.Content) || string.Empty.Equals(txtSaveSize.Content))
                 {
                     txtSaveSize.Content = Localization.Resources.auto;
                 }
@@ -605,7 +611,12 @@ namespace NetworkScannerToolNew.RemoteScan
                         {
                             foreach (CustomSizeItem item in customSize._customSizeItemsList.Items)
                             {
-                                item.Id = string.Format("CustomSize{0}", arrCntr++);
+                                string newId = string.Format("CustomSize{0}", arrCntr++);
+                                if (ins.OriginalSize == item.Id)
+                                {
+                                    ins.OriginalSize = newId;
+                                }
+                                item.Id = newId;
                             }
 
                             if (customSize.lvCustomSizeList.Items.Count >= 5)
@@ -750,7 +761,7 @@ namespace NetworkScannerToolNew.RemoteScan
         {
             if (MouseOuter && e.ClickCount == 1 && GdChild.Children.Count > 0)
             {
-                object child = GdChild.Children[0];
+                object child = GdChild.Children[0] is Popup ? ((Popup)GdChild.Children[0]).Child : GdChild.Children[0];
                 if (child is PaperSize)
                 {
                     ((PaperSize)child).DefaultSelect();
@@ -774,7 +785,7 @@ namespace NetworkScannerToolNew.RemoteScan
         {
             if (MouseOuter && GdChild.Children.Count > 0)
             {
-                object child = GdChild.Children[0];
+                object child = GdChild.Children[0] is Popup ? ((Popup)GdChild.Children[0]).Child : GdChild.Children[0];
                 if (child is PaperSize)
                 {
                     ((PaperSize)child).DefaultSelect();
@@ -813,7 +824,6 @@ namespace NetworkScannerToolNew.RemoteScan
             catch (Exception ex)
             {
                 LogUtility.Logger.WriteLog(ex.Message, "DoGetDeviceStatus");
-                m_lockSession.Release();
             }
         }
         #endregion
