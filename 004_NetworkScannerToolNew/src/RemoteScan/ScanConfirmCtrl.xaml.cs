@@ -98,7 +98,6 @@ namespace NetworkScannerToolNew.RemoteScan
             catch (Exception ex)
             {
                 LogUtility.Logger.WriteLog(ex.Message, "DoGetDeviceStatus");
-                _lockSession.Release();
             }
         }
 
@@ -107,19 +106,26 @@ namespace NetworkScannerToolNew.RemoteScan
         /// </summary>
         private void UpdateControls()
         {
-            if (("auto".Equals(_session.OriginalSize) || "long".Equals(_session.OriginalSize)) && "unknown".Equals(_session.PlatenDetectSize) && "unknown".Equals(_session.FeederDetectSize))
+            _lockSession.Wait();
+            try
             {
-                tbConfirmLbl.Text = Localization.Resources.ConfirmInfoSetDocText;
-                btnScan.IsEnabled = false;
-                btnScan.Opacity = 0.5;
+                if (("auto".Equals(_session.OriginalSize) || "long".Equals(_session.OriginalSize)) && "unknown".Equals(_session.PlatenDetectSize) && "unknown".Equals(_session.FeederDetectSize))
+                {
+                    tbConfirmLbl.Text = Localization.Resources.ConfirmInfoSetDocText;
+                    btnScan.IsEnabled = false;
+                    btnScan.Opacity = 0.5;
+                }
+                else
+                {
+                    tbConfirmLbl.Text = Localization.Resources.ConfirmInfoSelectScanText;
+                    btnScan.IsEnabled = true;
+                    btnScan.Opacity = 1;
+                }
             }
-            else
+            finally
             {
-                tbConfirmLbl.Text = Localization.Resources.ConfirmInfoSelectScanText;
-                btnScan.IsEnabled = true;
-                btnScan.Opacity = 1;
+                _lockSession.Release();
             }
-            _lockSession.Release();
         }
 
         private void btnScan_Click(object sender, RoutedEventArgs e)
