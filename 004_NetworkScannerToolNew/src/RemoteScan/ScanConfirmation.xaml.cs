@@ -35,6 +35,7 @@ namespace NetworkScannerToolNew.RemoteScan
         private void ScanConfirmationDialog_Loaded(object sender, RoutedEventArgs e)
         {
             _isControlLoaded = true;
+            this.Closed += (s, args) => { _isControlLoaded = false; };
             Task.Run(() => { DoGetDeviceStatus(); });
         }
 
@@ -50,6 +51,7 @@ namespace NetworkScannerToolNew.RemoteScan
                         _lockSession.Release();
                     }
 
+                    await _lockSession.WaitAsync();
                     await this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(UpdateControls));
                     await Task.Delay(2000);
                 }
