@@ -127,6 +127,7 @@ typeof(ScannerCommunication), new
             // Restores the 150-pixel summary height and hides the list border.
             BaseGrid.Height = 150;
             Height = 150;
+            DetailsRow.Height = new GridLength(0, GridUnitType.Pixel);
             ProfileScannerListGrid.Visibility = Visibility.Collapsed;
             ShowDetailsExpander.Header = Localization.Resources.ShowDetailsText;
         }
