@@ -95,7 +95,6 @@ namespace NetworkScannerToolNew
                     try
                     {
                         NativeMethods.SysFreeString(UnmanagedStringArray[i]); // On OID there is difference in free method, so usage of COM free method 
-                        Marshal.ZeroFreeBSTR(UnmanagedStringArray[i]);
                     }
                     catch
                     {
