@@ -72,6 +72,7 @@ namespace NetworkScannerToolNew
                 SelectedPath = FBD.SelectedPath;
                 SaveInTxtBox.Text = SelectedPath;
             }
+            FBD.Dispose();
         }
 
         /// <summary>
