@@ -8,7 +8,7 @@ namespace DrataVo
 {
     public class EditXlsx
     {
-        private XmlDocument _xmlDoc;
+        private XmlDocument _xmlDoc = new XmlDocument();
         private FileCompressionService _FileCompression = new FileCompressionService();
         private string _szUnCompPath = string.Empty;
         private string _szTempPath = string.Empty;
@@ -73,7 +73,7 @@ namespace DrataVo
 
                 foreach (var fileName in files)
                 {
-                    if (bResult == true)
+                    if (bResult == false)
                     {
                         if (LoadXLSXSheet(fileName,_szUnCompPath) == false)
                         {
@@ -112,7 +112,7 @@ namespace DrataVo
         {
             try
             {
-                string stFilePathName = szPath + @"\xl\worksheets\" +fileName;
+                string stFilePathName = Path.Combine(szPath + @"\xl\worksheets\", fileName);
 
                 _xmlSheetPath = stFilePathName;
 
@@ -217,13 +217,13 @@ namespace DrataVo
 
                 node = null;
 
-                Element.AppendChild(_xmlDoc.CreateNode(XmlNodeType.Element, "v", strNs));
+                Element.AppendChild(Element.OwnerDocument.CreateNode(XmlNodeType.Element, "v", strNs));
 
                 node = Element.SelectNodes("v").Item(0);
 
                 if(node != null)
                 {
-                    node.Value = lCnt.ToString();
+                    node.InnerText = lCnt.ToString();
 
                     node = null;
                 }
@@ -239,7 +239,7 @@ namespace DrataVo
         {
             try
             {
-                XmlNode childNode = _xmlDoc.CreateNode(XmlNodeType.Element, "c", strNs);
+                XmlNode childNode = ElementRow.OwnerDocument.CreateNode(XmlNodeType.Element, "c", strNs);
 
                 if (ElementC == null)
                 {
@@ -436,12 +436,15 @@ namespace DrataVo
             bool AppendSharedXml = false;
 
             XmlNode ChildNode = null;
+            XmlDocument sheetDoc = _xmlDoc;
 
             try
             {
                 string strSNS = string.Empty;
 
                 GetNsURI(out strSNS);
+
+                _xmlDoc = new XmlDocument();
 
                 string strFilePathName = string.Format("{0}{1}", _szUnCompPath, "\\xl\\sharedStrings.xml");
 
@@ -466,7 +469,7 @@ namespace DrataVo
                 }
 
                 int iLen = 0;
-                XmlNodeList RowElementXml = _xmlDoc.GetElementsByTagName("row");
+                XmlNodeList RowElementXml = sheetDoc.GetElementsByTagName("row");
 
                 if (RowElementXml == null)
                 {
@@ -546,7 +549,7 @@ namespace DrataVo
 
                                         if (ChildNode != null)
                                         {
-                                            Child.AppendChild(ChildNode);
+                                            Child.AppendChild(_xmlDoc.ImportNode(ChildNode, true));
                                         }
                                     }
                                 }
@@ -583,7 +586,7 @@ namespace DrataVo
 
                             if (bResult)
                             {
-                                XmlNode worksheet = _xmlDoc.SelectSingleNode("/worksheet");
+                                XmlNode worksheet = sheetDoc.SelectSingleNode("/worksheet");
 
                                 if(worksheet != null)
                                 {
@@ -606,6 +609,10 @@ namespace DrataVo
             {
                 LogUtility.Logger.WriteLog(ex.Message, "MoveStrings()");
                 return false;
+            }
+            finally
+            {
+                _xmlDoc = sheetDoc;
             }
             
             return true;
@@ -636,7 +643,7 @@ namespace DrataVo
                     iRes = iRes + 64;
 
                     achNum[idx] = Convert.ToChar(iRes);
-                    iVal = iVal / 26;
+                    iVal = (iVal - 1) / 26;
 
                     if (iVal == 0)
                     {
@@ -663,7 +670,7 @@ namespace DrataVo
                         }
                     }
 
-                    strStr = new string(achStr);
+                    strStr = new string(achStr, 0, jx);
                 }
                 else
                 {
@@ -748,7 +755,7 @@ namespace DrataVo
                                
                                 TmpPage = ChildNode;
 
-                                sczMaxCol = TmpPage.Attributes.GetNamedItem("min").Value;
+                                sczMaxCol = TmpPage.Attributes.GetNamedItem("max").Value;
                             }
 
                             else
@@ -878,7 +885,7 @@ namespace DrataVo
         {
             try
             {
-                string stFilePathName = szPath + @"\xl\";
+                string stFilePathName = szPath + @"\xl\" + strPath;
 
 
                 _xmlDrawing = stFilePathName;
@@ -1351,10 +1358,11 @@ namespace DrataVo
             try
             {
                 string szNewPath = Path.Combine(Path.GetDirectoryName(_szTempPath), "temp2.rtf");
+                string szOrgPath = _szTempPath;
 
                 using(StreamReader reader = new StreamReader(_szTempPath))
                 {
-                    FileStream file = File.Open(szNewPath, FileMode.Truncate);
+                    FileStream file = File.Open(szNewPath, FileMode.Create);
 
                     using(StreamWriter writer = new StreamWriter(file))
                     {
@@ -1362,11 +1370,11 @@ namespace DrataVo
 
                         string szSubReadLine = string.Empty;
 
-                        while (szReadLine.Length != 0)
+                        while (szReadLine != null)
                         {
                             if (szReadLine.IndexOf("\\row}") == -1)
                             {
-                                writer.Write(szReadLine);
+                                writer.WriteLine(szReadLine);
                             }
 
                             else
@@ -1378,17 +1386,17 @@ namespace DrataVo
 
                                 if (szReadLine.Equals(@"\row}") && !szSubReadLine.Equals(@"\par"))
                                 {
-                                    writer.Write(szReadLine);
-                                    writer.Write(@"\par");
-                                    writer.Write(szSubReadLine);
+                                    writer.WriteLine(szReadLine);
+                                    writer.WriteLine(@"\par");
+                                    writer.WriteLine(szSubReadLine);
 
                                     bResult = true;
                                 }
 
                                 else
                                 {
-                                    writer.Write(szReadLine);
-                                    writer.Write(szSubReadLine);
+                                    writer.WriteLine(szReadLine);
+                                    writer.WriteLine(szSubReadLine);
                                 }
 
                                
@@ -1398,12 +1406,18 @@ namespace DrataVo
                             {
                                 szReadLine = reader.ReadLine();
                             }
+                            else
+                            {
+                                szReadLine = null;
+                            }
                         }
 
                     }
 
                     _szTempPath = szNewPath;
                 }
+
+                File.Copy(_szTempPath, szOrgPath, true);
 
             }
 
@@ -1456,7 +1470,7 @@ namespace DrataVo
                     Directory.CreateDirectory(Path.Combine(szTempPath, stModuleName));
                 }
 
-                var szTempFilePath = Path.Combine(szTempPath, Path.GetTempFileName(), stPathName);
+                var szTempFilePath = Path.Combine(szTempPath, Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + stPathName);
 
                 _szTempPath = szTempFilePath;
             }
@@ -1474,7 +1488,7 @@ namespace DrataVo
                 string strPath = string.Empty;
                 if (bResult)
                 {
-                    File.Copy(_szTempPath, szOrgPath, false);
+                    File.Copy(_szTempPath, szOrgPath, true);
                 }
                 _szTempPath = Path.GetDirectoryName(strPath);
                 SerializeManager.FileHelper.DeleteDirectoryContents(strPath);
