@@ -151,7 +151,7 @@ namespace DrataVo
                             }
                             else if (mc6.Count > 0 || mc7.Count > 0)
                             {
-                                pdfType = "PDF/A-2B";
+                                pdfType = "PDF/A-2U";
                             }
 
                         }
@@ -171,7 +171,7 @@ namespace DrataVo
                             }
                             else if (mc6.Count > 0 || mc7.Count > 0)
                             {
-                                pdfType = "PDF/A-3B";
+                                pdfType = "PDF/A-3U";
                             }
                         }
                     }
