@@ -47,6 +47,7 @@ namespace DrataVo
                 {
                     if (_strCmdArg.Length != 0)
                     {
+                        string strOrgCmdArg = _strCmdArg;
                         switch (_nCmdType)
                         {
                             case 0:
@@ -75,6 +76,7 @@ namespace DrataVo
                                 break;
                         }
                         strArgs = _strCmdArg;
+                        _strCmdArg = strOrgCmdArg;
                     }
                     else
                     {
@@ -92,6 +94,7 @@ namespace DrataVo
                     commandExe.StartInfo.Arguments = strArgs;
                     commandExe.StartInfo.UseShellExecute = true;
                     commandExe.Start();
+                    commandExe.Dispose();
                     blReturn = true;
                 }
             }
