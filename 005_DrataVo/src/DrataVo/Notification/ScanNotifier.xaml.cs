@@ -47,6 +47,12 @@ namespace DrataVo.Notification
         string rootNode = "ScanFileDetails";
 
         /// <summary>
+        /// Watcher for the scan record XML; kept so it can be stopped when the window closes or
+        /// when the list view loads again.
+        /// </summary>
+        FileSystemWatcher scanXmlWatcher = null;
+
+        /// <summary>
         /// Holds the collection bound to FileListLs; code only clears and refills it and never
         /// replaces it, so the binding stays live.
         /// </summary>
@@ -102,6 +108,7 @@ namespace DrataVo.Notification
             FileListOc.fileList = new System.Collections.ObjectModel.ObservableCollection<FileListObject>();
 
             InitializeComponent();
+            Closed += (s, args) => StopScanXmlWatcher();
             LoadResources();
             try
             {
@@ -411,6 +418,7 @@ namespace DrataVo.Notification
             {
                 // Watches only the XML's own file name inside its folder, so other files in that
                 // folder raise nothing.
+                StopScanXmlWatcher();
                 FileSystemWatcher watcher = new FileSystemWatcher(strFilePath)
                 {
                     Filter = strFileName,
@@ -423,6 +431,7 @@ namespace DrataVo.Notification
                 watcher.Deleted += new FileSystemEventHandler(OnChanged);
                 watcher.Renamed += new RenamedEventHandler(OnChanged);
                 watcher.Error += new ErrorEventHandler(OnError);
+                scanXmlWatcher = watcher;
                 // Events start flowing only after all handlers are attached.
                 watcher.EnableRaisingEvents = true;   
             }
@@ -431,6 +440,15 @@ namespace DrataVo.Notification
                 LogUtility.Logger.WriteLog(ex.Message, "WatchFolderNotifierXMLFileChanges");
             }
 
+        }
+        private void StopScanXmlWatcher()
+        {
+            if (scanXmlWatcher != null)
+            {
+                scanXmlWatcher.EnableRaisingEvents = false;
+                scanXmlWatcher.Dispose();
+                scanXmlWatcher = null;
+            }
         }
         private void OnChanged(object source, FileSystemEventArgs e)
         {
