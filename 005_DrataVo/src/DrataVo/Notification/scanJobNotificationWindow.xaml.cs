@@ -225,7 +225,7 @@ namespace DrataVo.Notification
                 FileName = "explorer",
                 Arguments = para
             };
-            Process.Start(info);
+            using (Process.Start(info)) { }
         }
 
         private void MessageDialog_MouseDown(object sender, MouseButtonEventArgs e)
