@@ -172,7 +172,7 @@ namespace DrataVo
                             }
                             else if (regex14.Matches(line).Count > 0 || regex15.Matches(line).Count > 0)
                             {
-                                strPDFAType = "PDF/A-2B";
+                                strPDFAType = "PDF/A-2U";
                             }
                         }
                         else if (regex6.Matches(line).Count > 0 || regex7.Matches(line).Count > 0)
@@ -187,7 +187,7 @@ namespace DrataVo
                             }
                             else if (regex18.Matches(line).Count > 0 || regex19.Matches(line).Count > 0)
                             {
-                                strPDFAType = "PDF/A-3B";
+                                strPDFAType = "PDF/A-3U";
                             }
                         }
                     }
@@ -228,129 +228,140 @@ namespace DrataVo
                 // Prepare For FRDocument
                 if (this.engine == null) { this.LoadEngine(); }
                 IFRDocument frDocument = this.engine.CreateFRDocument();
-
-                // Prepare For DocumentContentInfo
-                this.engine.LoadPredefinedProfile("DocumentConversion_Accuracy");
-
-                // These values reach the output file because the export params below turn on
-                // WriteCreator and WriteProducer.
-                frDocument.DocumentContentInfo.Creator = "Contoso BS-A-PDF Version 2.0";
-                frDocument.DocumentContentInfo.Producer = "Contoso BS-A-PDF Version 2.0";
-
-                // AddImageFile
-                PrepareImageMode prepareImageMode = this.engine.CreatePrepareImageMode();
-                // Every image correction is turned off, so page images go into the output as they
-                // are: no deskew, contrast change, inversion, mirroring, resolution override or
-                // colour loss.
-                prepareImageMode.CorrectSkew = false;
-                prepareImageMode.EnhanceLocalContrast = false;
-                prepareImageMode.InvertImage = false;
-                prepareImageMode.MirrorImage = false;
-                prepareImageMode.OverwriteResolution = false;
-                prepareImageMode.UseFastBinarization = false;
-                prepareImageMode.DiscardColorImage = false;
-
-                // The source PDF is loaded as page images into the engine document, after the
-                // predefined profile has been applied.
-                frDocument.AddImageFile(strFileName, prepareImageMode, null);
-                prepareImageMode = null;
-
-                int intCountDocumentPages = frDocument.Pages.Count;
-
-                // This returns false before any processing when a page has no source image format,
-                // so the original file is not changed.
-                for (int intIndexPage = 0; intIndexPage < frDocument.Pages.Count; intIndexPage++)
+                try
                 {
-                    IFRPage frPage = frDocument.Pages.Item(intIndexPage);
-                    IImageDocument imageDocument = frPage.ImageDocument;
-                    if (imageDocument.SourceImageFileFormat == ImageFileFormatEnum.IFF_None)
+                    // Prepare For DocumentContentInfo
+                    this.engine.LoadPredefinedProfile("DocumentConversion_Accuracy");
+
+                    // These values reach the output file because the export params below turn on
+                    // WriteCreator and WriteProducer.
+                    frDocument.DocumentContentInfo.Creator = "Contoso BS-A-PDF Version 2.0";
+                    frDocument.DocumentContentInfo.Producer = "Contoso BS-A-PDF Version 2.0";
+
+                    // AddImageFile
+                    PrepareImageMode prepareImageMode = this.engine.CreatePrepareImageMode();
+                    // Every image correction is turned off, so page images go into the output as they
+                    // are: no deskew, contrast change, inversion, mirroring, resolution override or
+                    // colour loss.
+                    prepareImageMode.CorrectSkew = false;
+                    prepareImageMode.EnhanceLocalContrast = false;
+                    prepareImageMode.InvertImage = false;
+                    prepareImageMode.MirrorImage = false;
+                    prepareImageMode.OverwriteResolution = false;
+                    prepareImageMode.UseFastBinarization = false;
+                    prepareImageMode.DiscardColorImage = false;
+
+                    // The source PDF is loaded as page images into the engine document, after the
+                    // predefined profile has been applied.
+                    frDocument.AddImageFile(strFileName, prepareImageMode, null);
+                    prepareImageMode = null;
+
+                    int intCountDocumentPages = frDocument.Pages.Count;
+
+                    // This returns false before any processing when a page has no source image format,
+                    // so the original file is not changed.
+                    for (int intIndexPage = 0; intIndexPage < frDocument.Pages.Count; intIndexPage++)
                     {
-                        return false;
-                    }
-                }
-
-                // Process
-                frDocument.Process(null);
-
-                // Prepare For PDFExportParams
-                string strSavedFilePath = Path.Combine(Path.GetTempPath(), Path.GetFileName(strFileName));//フルパスからファイル名を取得し、テンポラリに保存する
-                PDFExportParams pdfExportParams = this.engine.CreatePDFExportParams();
-
-                // デフォルトのモードでカラー画像保持高画質PDFなので、特に変更の必要はない
-                // 入力されたファイルがPDF/Aだった場合はその方式で保存する
-                string strPdfaType = IsSourceFilePDFA(strFileName);
-                // The PDF/A mode follows the source metadata; for example, "PDF/A-1B" maps to
-                // PCM_Pdfa_1b. A source without PDF/A metadata is exported with PCM_None.
-                if (!string.IsNullOrEmpty(strPdfaType))
-                {
-                    switch (strPdfaType)
-                    {
-                        case "PDF/A-1A":
-                            pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_1a;
-                            break;
-                        case "PDF/A-1B":
-                            pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_1b;
-                            break;
-                        case "PDF/A-2A":
-                            pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_2a;
-                            break;
-                        case "PDF/A-2U":
-                            pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_2u;
-                            break;
-                        case "PDF/A-3A":
-                            pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_3a;
-                            break;
-                        case "PDF/A-3U":
-                            pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_3u;
-                            break;
-                        default: break;
+                        IFRPage frPage = frDocument.Pages.Item(intIndexPage);
+                        IImageDocument imageDocument = frPage.ImageDocument;
+                        if (imageDocument.SourceImageFileFormat == ImageFileFormatEnum.IFF_None)
+                        {
+                            return false;
+                        }
                     }
 
+                    // Process
+                    frDocument.Process(null);
+
+                    // Prepare For PDFExportParams
+                    string strSavedFilePath = Path.Combine(Path.GetTempPath(), Path.GetFileName(strFileName));//フルパスからファイル名を取得し、テンポラリに保存する
+                    PDFExportParams pdfExportParams = this.engine.CreatePDFExportParams();
+
+                    // デフォルトのモードでカラー画像保持高画質PDFなので、特に変更の必要はない
+                    // 入力されたファイルがPDF/Aだった場合はその方式で保存する
+                    string strPdfaType = IsSourceFilePDFA(strFileName);
+                    // The PDF/A mode follows the source metadata; for example, "PDF/A-1B" maps to
+                    // PCM_Pdfa_1b. A source without PDF/A metadata is exported with PCM_None.
+                    if (!string.IsNullOrEmpty(strPdfaType))
+                    {
+                        switch (strPdfaType)
+                        {
+                            case "PDF/A-1A":
+                                pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_1a;
+                                break;
+                            case "PDF/A-1B":
+                                pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_1b;
+                                break;
+                            case "PDF/A-2A":
+                                pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_2a;
+                                break;
+                            case "PDF/A-2U":
+                                pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_2u;
+                                break;
+                            case "PDF/A-3A":
+                                pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_3a;
+                                break;
+                            case "PDF/A-3U":
+                                pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_Pdfa_3u;
+                                break;
+                            default: break;
+                        }
+
+                    }
+                    else
+                    {
+                        pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_None;
+                    }
+
+                    // A PDF that already has a text layer is exported as image over text, so its text
+                    // is kept under the page image; an image-only source stays image-only.
+                    bool bTC = engine.IsPdfWithTextualContent(strFileName, null);
+                    if (bTC)
+                    {
+                        pdfExportParams.TextExportMode = PDFExportModeEnum.PEM_ImageOnText;
+                    }
+                    else
+                    {
+                        pdfExportParams.TextExportMode = PDFExportModeEnum.PEM_ImageOnly;
+                    }
+
+                    // Linearization lets a viewer show the first pages before the whole file has
+                    // downloaded; the output is written as PDF version 1.4.
+                    pdfExportParams.PDFFeatures.PDFVersion = PDFVersionEnum.PVN_Version14;
+                    pdfExportParams.PDFFeatures.MetaDataWritingParams.WriteCreator = true;
+                    pdfExportParams.PDFFeatures.MetaDataWritingParams.WriteProducer = true;
+                    pdfExportParams.PDFFeatures.EnableLinearization = true;
+
+                    // Save PDF
+                    frDocument.Export(strSavedFilePath, FileExportFormatEnum.FEF_PDF, pdfExportParams);
+                    pdfExportParams = null;
+
+                    // The document is closed and dropped before the engine is released below.
+                    if (frDocument != null)
+                    {
+                        frDocument.Close();
+                        frDocument = null;
+                    }
+
+                    //Linearized化が終わったならEngineを解放しておく
+                    Dispose();
+
+                    // ファイルを上書きし、テンポラリは削除する
+                    File.Copy(strSavedFilePath, strFileName, true);
+                    // Exporting to the temp folder first leaves the original intact until the export
+                    // succeeds, because an export error throws before the copy. The copy then
+                    // overwrites the input path, and the temp file is removed.
+                    File.Delete(strSavedFilePath);
                 }
-                else
+                finally
                 {
-                    pdfExportParams.PDFAComplianceMode = PDFAComplianceModeEnum.PCM_None;
+                    if (frDocument != null)
+                    {
+                        frDocument.Close();
+                        frDocument = null;
+                    }
+                    Dispose();
                 }
-
-                // A PDF that already has a text layer is exported as image over text, so its text
-                // is kept under the page image; an image-only source stays image-only.
-                bool bTC = engine.IsPdfWithTextualContent(strFileName, null);
-                if (bTC)
-                {
-                    pdfExportParams.TextExportMode = PDFExportModeEnum.PEM_ImageOnText;
-                }
-                else
-                {
-                    pdfExportParams.TextExportMode = PDFExportModeEnum.PEM_ImageOnly;
-                }
-
-                // Linearization lets a viewer show the first pages before the whole file has
-                // downloaded; the output is written as PDF version 1.4.
-                pdfExportParams.PDFFeatures.PDFVersion = PDFVersionEnum.PVN_Version14;
-                pdfExportParams.PDFFeatures.MetaDataWritingParams.WriteCreator = true;
-                pdfExportParams.PDFFeatures.MetaDataWritingParams.WriteProducer = true;
-                pdfExportParams.PDFFeatures.EnableLinearization = true;
-
-                // Save PDF
-                frDocument.Export(strSavedFilePath, FileExportFormatEnum.FEF_PDF, pdfExportParams);
-                pdfExportParams = null;
-
-                // The document is closed and dropped before the engine is released below.
-                if (frDocument != null)
-                {
-                    frDocument.Close();
-                    frDocument = null;
-                }
-
-                //Linearized化が終わったならEngineを解放しておく
-                Dispose();
-
-                // ファイルを上書きし、テンポラリは削除する
-                File.Copy(strSavedFilePath, strFileName, true);
-                // Exporting to the temp folder first leaves the original intact until the export
-                // succeeds, because an export error throws before the copy. The copy then
-                // overwrites the input path, and the temp file is removed.
-                File.Delete(strSavedFilePath);
             }
 
             // This is also reached for non-PDF input, so true means nothing failed, not that a
