@@ -43,13 +43,17 @@ namespace DrataVo
                 return null;
             for (int i = 0; i < rootKeys.Length; i++)
             {
-                rootKey = rootKey.OpenSubKey(rootKeys[i]);
+                RegistryKey nextKey;
+                using (rootKey)
+                    nextKey = rootKey.OpenSubKey(rootKeys[i]);
+                rootKey = nextKey;
                 if (rootKey == null)
                     return null;
                 // DoNotExpandEnvironmentNames returns expandable strings with their %NAME%
                 // references left as stored.
                 if (i == rootKeys.Length - 1)
-                    return rootKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                    using (rootKey)
+                        return rootKey.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
             }
             return null;
         }
@@ -69,9 +73,12 @@ namespace DrataVo
 
             for (int i = 0; i < rootKeys.Length; i++)
             {
-                subKey = parentKey.OpenSubKey(rootKeys[i], true);
-                if (subKey == null)
-                    subKey = parentKey.CreateSubKey(rootKeys[i]);
+                using (parentKey)
+                {
+                    subKey = parentKey.OpenSubKey(rootKeys[i], true);
+                    if (subKey == null)
+                        subKey = parentKey.CreateSubKey(rootKeys[i]);
+                }
                 if (i == rootKeys.Length - 1)
                 {
                     if (value is string)
@@ -85,20 +92,20 @@ namespace DrataVo
                         // its stored kind, and the number is converted to match it.
                         if (subKey.GetValue(valueName, null) == null)
                         {
-                            subKey.SetValue(valueName, value, RegistryValueKind.DWord);
+                            subKey.SetValue(valueName, unchecked((int)ToDWordBits(value)), RegistryValueKind.DWord);
                         }
                         else
                         {
                             RegistryValueKind uKind = subKey.GetValueKind(valueName);
                             if (uKind == RegistryValueKind.DWord)
                             {
-                                subKey.SetValue(valueName, value, RegistryValueKind.DWord);
+                                subKey.SetValue(valueName, unchecked((int)ToDWordBits(value)), RegistryValueKind.DWord);
                             }
                             else if (uKind == RegistryValueKind.Binary)
                             {
                                 // Bytes are stored low byte first, so 0x12345678 becomes 78 56 34
                                 // 12.
-                                UInt32 uValue = (UInt32)value;
+                                UInt32 uValue = ToDWordBits(value);
                                 byte[] bValues = new byte[4];
 
                                 bValues[0] = (byte)(uValue & 0x000000FF);
@@ -113,7 +120,7 @@ namespace DrataVo
 
                                 // An existing string value gets "x" plus eight upper-case hex
                                 // digits, so 255 is written as x000000FF.
-                                subKey.SetValue(valueName, "x" + ((UInt32)value).ToString("X8"));
+                                subKey.SetValue(valueName, "x" + ToDWordBits(value).ToString("X8"));
                             }
                         }
                     }
@@ -145,12 +152,23 @@ namespace DrataVo
                 return;
             for (int i = 0; i < rootKeys.Length; i++)
             {
-                rootKey = rootKey.OpenSubKey(rootKeys[i], true);
+                RegistryKey nextKey;
+                using (rootKey)
+                    nextKey = rootKey.OpenSubKey(rootKeys[i], true);
+                rootKey = nextKey;
                 if (rootKey == null)
                     return;
                 if (i == rootKeys.Length - 1)
-                    rootKey.DeleteValue(valueName, false);
+                    using (rootKey)
+                        rootKey.DeleteValue(valueName, false);
             }
+        }
+
+        private static UInt32 ToDWordBits(object value)
+        {
+            if (value is uint)
+                return (uint)value;
+            return unchecked((uint)Convert.ToInt64(value));
         }
 
         /// <summary>
