@@ -271,6 +271,7 @@ namespace NSTProfileUpgrader
                             if (NstData != null)
                             {
                                 NstData.Service.Prefix = value;
+                                XmlHelper.SerializeToFileWithIPSyncObj(NstData, szNSTDataXML);
                             }
                         }                        
                     }
@@ -314,6 +315,7 @@ namespace NSTProfileUpgrader
                             if (nsTooldata != null)
                             {
                                 nsTooldata.Service.Suffix = Convert.ToInt32(value);
+                                XmlHelper.SerializeToFileWithIPSyncObj(nsTooldata, szNSTDataXML);
                             }
 
                             var users = nsToolConfig.users;
@@ -364,10 +366,13 @@ namespace NSTProfileUpgrader
                             {
                                 nsTooldata.Service.UseCustomFTPLogin = false;
                                 var user = nsTooldata.Service.Users.Items.FirstOrDefault(i=>i.Name=="anonymous");
-                                nsTooldata.Service.ActiveFTPUsers = user.ID;
-                                foreach (var profile in nsTooldata.Profiles.Items)
+                                if (user != null)
                                 {
-                                    profile.User = user.ID;
+                                    nsTooldata.Service.ActiveFTPUsers = user.ID;
+                                    foreach (var profile in nsTooldata.Profiles.Items)
+                                    {
+                                        profile.User = user.ID;
+                                    }
                                 }
                                 XmlHelper.SerializeToFileWithIPSyncObj(nsTooldata, szNSTDataXML);
                             }
@@ -432,6 +437,7 @@ namespace NSTProfileUpgrader
                             else
                             {
                                 var newConfigUser = new ConfigUser();
+                                newConfigUser.Prefix = currentUserName;
                                 newConfigUser.RunWizard = Convert.ToBoolean(value);
                                 users.Add(newConfigUser);
                             }
@@ -781,37 +787,46 @@ namespace NSTProfileUpgrader
                         PInvoke_Native.IStorage pStorage = null;
                         if (StgOpenStorage(NSToolDatFilePath, null, PInvoke_Native.STGM.SHARE_DENY_WRITE, IntPtr.Zero, 0, out pStorage) == 0)
                         {
-                            PInvoke_Native.IStream pStream;
-                            pStorage.OpenStream("CONTENTS", System.IntPtr.Zero, 0x00000010, 0, out pStream);
-
-                            if (pStream != null)
+                            PInvoke_Native.IStream pStream = null;
+                            try
                             {
-                                using (MemoryStream memoryStream = pStream.ReadFrom())
+                                pStorage.OpenStream("CONTENTS", System.IntPtr.Zero, 0x00000010, 0, out pStream);
+
+                                if (pStream != null)
                                 {
-                                    using (StreamReader sr = new StreamReader(memoryStream))
+                                    using (MemoryStream memoryStream = pStream.ReadFrom())
                                     {
-                                        xdcDocument = new XmlDocument { XmlResolver = null };
-                                        xdcDocument.Load(sr);
-
-                                        string directory = Path.GetDirectoryName(NSTDataXmlFilePath);
-
-                                        if (!Directory.Exists(directory))
+                                        using (StreamReader sr = new StreamReader(memoryStream))
                                         {
-                                            Directory.CreateDirectory(directory);
+                                            xdcDocument = new XmlDocument { XmlResolver = null };
+                                            xdcDocument.Load(sr);
+
+                                            string directory = Path.GetDirectoryName(NSTDataXmlFilePath);
+
+                                            if (!Directory.Exists(directory))
+                                            {
+                                                Directory.CreateDirectory(directory);
+                                            }
+
+                                            szNSTDataXML = Path.Combine(directory, "NSTData.xml");
+
+                                            using (FileStream fs = File.Open(szNSTDataXML, FileMode.Create)){}
+                                            NSTData nstData = new NSTData();
+                                            XmlHelper.SerializeToFileWithIPSyncObj(nstData, szNSTDataXML);
                                         }
-
-                                        szNSTDataXML = Path.Combine(directory, "NSTData.xml");
-
-                                        using (FileStream fs = File.Open(szNSTDataXML, FileMode.Create)){}
-                                        NSTData nstData = new NSTData();
-                                        XmlHelper.SerializeToFileWithIPSyncObj(nstData, szNSTDataXML);
                                     }
                                 }
-                                Marshal.ReleaseComObject(pStream);
-                                pStream = null;
                             }
-                            Marshal.ReleaseComObject(pStorage);
-                            pStorage = null;
+                            finally
+                            {
+                                if (pStream != null)
+                                {
+                                    Marshal.ReleaseComObject(pStream);
+                                    pStream = null;
+                                }
+                                Marshal.ReleaseComObject(pStorage);
+                                pStorage = null;
+                            }
                         }
                     }
                 }
@@ -1300,7 +1315,7 @@ namespace NSTProfileUpgrader
                                             try
                                             {
                                                 DateTime time = Convert.ToDateTime(value);
-                                                string formattedTime = string.Format("{0:yyyy-MM-ddTHH:mm:ss}",
+                                                string formattedTime = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-ddTHH:mm:ss}",
                                                     time);
                                                 scanner.InitialProfileFailTime = DateTime.ParseExact(formattedTime,
                                                     "yyyy-M-ddTHH:mm:ss",
@@ -1309,6 +1324,7 @@ namespace NSTProfileUpgrader
 
                                             catch (Exception ex)
                                             {
+                                                Logger.WriteLog(ex.Message, "UpdateCopierdataCollection()");
                                             }
                                         }
                                     }
@@ -1322,13 +1338,14 @@ namespace NSTProfileUpgrader
                                             {
                                                 DateTime time = Convert.ToDateTime(value);
 
-                                                string formattedTime = string.Format("{0:yyyy-MM-ddTHH:mm:ss}", time);
+                                                string formattedTime = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-ddTHH:mm:ss}", time);
 
                                                 scanner.CurrentProfileFailTime = DateTime.ParseExact(formattedTime,
                                                     "yyyy-M-ddTHH:mm:ss", CultureInfo.InvariantCulture);
                                             }
                                             catch (Exception ex)
                                             {
+                                                Logger.WriteLog(ex.Message, "UpdateCopierdataCollection()");
                                             }
                                         }
                                     }
