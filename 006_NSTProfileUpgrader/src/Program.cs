@@ -35,16 +35,18 @@ namespace NSTProfileUpgrader
 						string nstConfigPath = Path.Combine(Path.GetDirectoryName(nstdatPath), "nst.config");
 						string sNSTConfigPath = Path.Combine(Path.GetDirectoryName(nstDataPath), "NSTConfig.xml");
 
+						bool converted = true;
 						if (File.Exists(nstConfigPath))
 						{
-							if (upgrader.CreateNSTConfigXMLFromNSTConfig(nstConfigPath, sNSTConfigPath))
+							converted = upgrader.CreateNSTConfigXMLFromNSTConfig(nstConfigPath, sNSTConfigPath);
+							if (converted)
 							{
 								upgrader.UpdateNSTConfigData();
 							}
 						}
 						
 						string path = Path.GetDirectoryName(nstdatPath);
-						if (Directory.Exists(path))
+						if (converted && Directory.Exists(path))
 						{
 							string[] files = Directory.GetFiles(path);
 
