@@ -26,14 +26,20 @@ namespace NstWizardNew.Model.NetworkScan
             }
             for (int i = 0; i < keyTree.Length; i++)
             {
-                rk = rk.OpenSubKey(keyTree[i]);
+                using (RegistryKey parent = rk)
+                {
+                    rk = parent.OpenSubKey(keyTree[i]);
+                }
                 if (rk == null)
                 {
                     return null;
                 }
                 if (i == keyTree.Length - 1)
                 {
-                    return rk.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                    using (rk)
+                    {
+                        return rk.GetValue(valueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
+                    }
                 }
 
             }
@@ -47,65 +53,76 @@ namespace NstWizardNew.Model.NetworkScan
         /// <param name="value">value to be stored</param>
         public void Write(string path, string valueName, object value, RegistryHive registryHiveType)
         {
-            RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry32);
+            RegistryKey key = RegistryKey.OpenBaseKey(registryHiveType, RegistryView.Registry32);
             RegistryKey previousKey = key;
             string[] keyTree = path.Split(new char[] { '\\' });
             if (keyTree == null || keyTree.Length == 0)
             {
                 return;
             }
-            for (int i = 0; i < keyTree.Length; i++)
+            try
             {
-                key = key.OpenSubKey(keyTree[i], true);
-                if (key == null)
+                for (int i = 0; i < keyTree.Length; i++)
                 {
-                    key = previousKey.CreateSubKey(keyTree[i]);
-                }
-                if (i == keyTree.Length - 1)
-                {
-                    if (value is string)
-                        key.SetValue(valueName, value.ToString());
-                    else if (value is UInt32 || value.GetType().IsEnum)
+                    key = key.OpenSubKey(keyTree[i], true);
+                    if (key == null)
                     {
-                        if (key.GetValue(valueName, null) == null)
-                            key.SetValue(valueName, value, RegistryValueKind.DWord);
-                        else
+                        key = previousKey.CreateSubKey(keyTree[i]);
+                    }
+                    previousKey.Close();
+                    if (i == keyTree.Length - 1)
+                    {
+                        if (value is string)
+                            key.SetValue(valueName, value.ToString());
+                        else if (value is UInt32 || value.GetType().IsEnum)
                         {
-                            RegistryValueKind type = key.GetValueKind(valueName);
-                            if (type == RegistryValueKind.DWord)
-                                key.SetValue(valueName, value, RegistryValueKind.DWord);
-                            else if (type == RegistryValueKind.Binary)
+                            if (key.GetValue(valueName, null) == null)
+                                key.SetValue(valueName, unchecked((int)Convert.ToInt64(value)), RegistryValueKind.DWord);
+                            else
                             {
-                                UInt32 temp = (UInt32)value;
-                                Byte[] raw = new Byte[4];
-                                raw[0] = (Byte)(temp & 0x000000FF);
-                                raw[1] = (Byte)((temp & 0x0000FF00) >> 8);
-                                raw[2] = (Byte)((temp & 0x00FF0000) >> 16);
-                                raw[3] = (Byte)((temp & 0xFF000000) >> 24);
-                                key.SetValue(valueName, raw, RegistryValueKind.Binary);
-                            }
-                            else if (type == RegistryValueKind.String)
-                            {
-                                key.SetValue(valueName, "x" + ((UInt32)value).ToString("X8"));
+                                RegistryValueKind type = key.GetValueKind(valueName);
+                                if (type == RegistryValueKind.DWord)
+                                    key.SetValue(valueName, unchecked((int)Convert.ToInt64(value)), RegistryValueKind.DWord);
+                                else if (type == RegistryValueKind.Binary)
+                                {
+                                    UInt32 temp = Convert.ToUInt32(value);
+                                    Byte[] raw = new Byte[4];
+                                    raw[0] = (Byte)(temp & 0x000000FF);
+                                    raw[1] = (Byte)((temp & 0x0000FF00) >> 8);
+                                    raw[2] = (Byte)((temp & 0x00FF0000) >> 16);
+                                    raw[3] = (Byte)((temp & 0xFF000000) >> 24);
+                                    key.SetValue(valueName, raw, RegistryValueKind.Binary);
+                                }
+                                else if (type == RegistryValueKind.String)
+                                {
+                                    key.SetValue(valueName, "x" + Convert.ToUInt32(value).ToString("X8"));
+                                }
                             }
                         }
+                        else if (value is Guid)
+                        {
+                            key.SetValue(valueName, ((Guid)value).ToString("B"));
+                        }
                     }
-                    else if (value is Guid)
-                    {
-                        key.SetValue(valueName, ((Guid)value).ToString("B"));
-                    }
-                }
 
-                previousKey = key;
+                    previousKey = key;
+                }
             }
-            if (key != null)
+            finally
             {
-                key.Close();
+                if (key != null)
+                {
+                    key.Close();
+                }
+                if (previousKey != null)
+                {
+                    previousKey.Close();
+                }
             }
         }
         public void Delete(string path, string valueName, RegistryHive registryHiveType)
         {
-            RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.ClassesRoot, RegistryView.Registry32);
+            RegistryKey key = RegistryKey.OpenBaseKey(registryHiveType, RegistryView.Registry32);
             string[] keyTree = path.Split(new char[] { '\\' });
             if (keyTree == null || keyTree.Length == 0)
             {
@@ -113,14 +130,20 @@ namespace NstWizardNew.Model.NetworkScan
             }
             for (int i = 0; i < keyTree.Length; i++)
             {
-                key = key.OpenSubKey(keyTree[i], true);
+                using (RegistryKey parent = key)
+                {
+                    key = parent.OpenSubKey(keyTree[i], true);
+                }
                 if (key == null)
                 {
                     return;
                 }
                 if (i == keyTree.Length - 1)
                 {
-                    key.DeleteValue(valueName, false);
+                    using (key)
+                    {
+                        key.DeleteValue(valueName, false);
+                    }
                 }
             }
         }
