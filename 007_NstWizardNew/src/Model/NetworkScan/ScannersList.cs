@@ -171,7 +171,6 @@ namespace NstWizardNew.Model.NetworkScan
                     try
                     {
                         PInvoke_Native.NativeMethods.SysFreeString(arroffsets[i]);
-                        Marshal.ZeroFreeBSTR(arroffsets[i]);
                     }
                     catch
                     {
