@@ -100,7 +100,7 @@ namespace NstWizardNew.View.StepbyFrame
 
                 System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 
-                if (System.IO.File.Exists(App.NSTDataXML) == true)
+                if (System.IO.File.Exists(App.NstConfigXML) == true)
                 {
                     NstConfigEntry ConfigEntry = XmlHelper.DeserializeFromFileWithIPSyncObj(App.NstConfigXML, typeof(NstConfigEntry)) as NstConfigEntry;
                     if (ConfigEntry != null)
@@ -439,6 +439,21 @@ namespace NstWizardNew.View.StepbyFrame
                 {
                     _nstData.MyProfiles.Remove(oldmyProfile);
                 }
+                Flow oldFlow = _nstData.Flows.Items.FirstOrDefault(item => item.ID == newProfile.Flow);
+                if (oldFlow != null)
+                {
+                    _nstData.Flows.Remove(oldFlow);
+                }
+                Profile shownProfile = _main._observableProfileList.FirstOrDefault(item => item.Name == newProfile.Name);
+                if (shownProfile != null)
+                {
+                    _main._observableProfileList.Remove(shownProfile);
+                }
+                Profile selectedProfile = App.SelectedProfiles.FirstOrDefault(item => item.Name == newProfile.Name);
+                if (selectedProfile != null)
+                {
+                    App.SelectedProfiles.Remove(selectedProfile);
+                }
             }
             else
             {
@@ -551,7 +566,7 @@ namespace NstWizardNew.View.StepbyFrame
                 newProfile.Description = Localization.Resources.IDS_DESC_EMAIL;
             }
 
-            if (DefaultProfile == null)
+            if (DefaultProfile == null || DefaultProfile == oldProfile)
             {
                 newProfile.DefaultProfile = CheckDefaultProfile(profileSuffix);
             }
@@ -1246,7 +1261,7 @@ namespace NstWizardNew.View.StepbyFrame
                 }
                 else
                 {
-                    _main.BtnNext.IsEnabled = true;
+                    this.CheckEnableNext();
                 }
             }
         }
