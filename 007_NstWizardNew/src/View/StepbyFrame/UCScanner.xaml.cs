@@ -206,11 +206,11 @@ namespace NstWizardNew.View.StepbyFrame
                 if (objnstData != null)
                 {
                     MyScanners myscanners = objnstData.MyScanners;
-                    if (myscanners == null) myscanners = new MyScanners();
+                    if (myscanners == null) objnstData.MyScanners = myscanners = new MyScanners();
                     AvailableScanners availablescanners = objnstData.AvailableScanners;
-                    if (availablescanners == null) availablescanners = new AvailableScanners();
+                    if (availablescanners == null) objnstData.AvailableScanners = availablescanners = new AvailableScanners();
                     Scanners scanners = objnstData.ScannerData;
-                    if (scanners == null) scanners = new Scanners();
+                    if (scanners == null) objnstData.ScannerData = scanners = new Scanners();
                     foreach (Scanner scanner in _observableScannersList)
                     {
                         if (myscanners != null)
@@ -407,7 +407,7 @@ namespace NstWizardNew.View.StepbyFrame
                     {
                         Scanner mfp = listItem.Content as Scanner;
                         NSTData nstDataObj = XmlHelper.DeserializeFromFileWithIPSyncObj(App.NSTDataXML, typeof(NSTData)) as NSTData;
-                        Scanner objMfp = nstDataObj.ScannerData.Items.FirstOrDefault(item => item.IPAddress == mfp.IPAddress);
+                        Scanner objMfp = nstDataObj?.ScannerData?.Items?.FirstOrDefault(item => item.IPAddress == mfp.IPAddress);
                         if (objMfp == null)
                         {
                             return;
