@@ -78,7 +78,10 @@ namespace NstWizardNew.View.StepbyFrame
             this.BtnStop.Visibility = Visibility.Hidden;
             this.PgbarProfileSave.Value = 0;
              lbProfile.ItemsSource = table.DefaultView;
-            CheckProfilesavestatus();
+            if (this.p.cTokenSource == null || !this.p.cTokenSource.IsCancellationRequested)
+            {
+                CheckProfilesavestatus();
+            }
             this._main.BtnNext.IsEnabled = true;
             UpdateProfileChangesInGlobalData();
         }
