@@ -133,6 +133,7 @@ namespace NetworkScannerToolNew
                    {
                        BrowseFolderPath = FolderMonitorPathTxtBox.Text = FolderMonitorBrowserFolderDialog.SelectedPath;  
                    }
+                   FolderMonitorBrowserFolderDialog.Dispose();
             
         }
     }
