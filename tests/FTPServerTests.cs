@@ -79,7 +79,7 @@ namespace NetworkScannerTool.Tests
         [Fact]
         public void ScanSentToTheProfileFolderIsMovedByItsFlow()
         {
-            // The folder 002 ProfileData registers on the scanner for this profile.
+            // The folder ProfileOperations' ProfileData registers on the scanner for this profile.
             Assert.True(Upload("uri:scan/nst@@f={" + FlowId.ToUpper() + "}@h=001372883cba/scan.pdf", "nstuser", "Secret1"));
             string moved = Path.Combine(home, "Scans", "scan.pdf");
             for (int i = 0; i < 100 && !File.Exists(moved); i++) Thread.Sleep(200);

@@ -1,4 +1,4 @@
-// The buttons, results and images of the parts' message windows (001, 004, 005, 007): one definition
+// The buttons, results and images of the parts' message windows (XSCProfileHeader, NetworkScannerToolNew, DrataVo, NstWizardNew): one definition
 // in the global namespace, so that every part's MessageWindow and its callers share it.
 
 /// <summary>

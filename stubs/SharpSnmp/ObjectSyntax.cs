@@ -1,5 +1,5 @@
 // Stands in for ObjectSyntax, the SNMP value type of the native SharpSnmp library that the
-// SNMPInvoker.VarBind structs of 004 and 007 declare as a field (never marshalled).
+// SNMPInvoker.VarBind structs of NetworkScannerToolNew and NstWizardNew declare as a field (never marshalled).
 public struct ObjectSyntax
 {
 }

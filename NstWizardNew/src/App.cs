@@ -70,7 +70,7 @@ namespace NstWizardNew
 
         #region Paths
         /// <summary>
-        /// The default scan folder: the inbox of the companion software, else My Documents (002 reads it).
+        /// The default scan folder: the inbox of the companion software, else My Documents (ProfileOperations reads it).
         /// </summary>
         public static string GetDefaultPath()
         {

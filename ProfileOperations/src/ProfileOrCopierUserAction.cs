@@ -1,4 +1,4 @@
-// What the user did to a profile or a scanner, and the pending-change records 004 and 007 keep
+// What the user did to a profile or a scanner, and the pending-change records NetworkScannerToolNew and NstWizardNew keep
 // of it. Global namespace, so that both programs and this library see them without a using.
 
 public enum ProfileOrCopierUserAction
