@@ -188,8 +188,8 @@ namespace NetworkScannerToolNew
                     GridView gridview = ProfilesListItemListView.View as GridView;
                     gridview.ColumnHeaderContainerStyle = this.FindResource("HeaderStyle") as Style;
 
-                    GridView gridVie3w = ScannersListItemListView.View as GridView;
-                    gridVie3w.ColumnHeaderContainerStyle = this.FindResource("HeaderStyle") as Style;
+                    GridView scannerGridView = ScannersListItemListView.View as GridView;
+                    scannerGridView.ColumnHeaderContainerStyle = this.FindResource("HeaderStyle") as Style;
                 }
                 else
                 {
@@ -204,8 +204,8 @@ namespace NetworkScannerToolNew
                     GridView gridview = ProfilesListItemListView.View as GridView;
                     gridview.ColumnHeaderContainerStyle = this.FindResource("HideHeaderStyle") as Style;
 
-                    GridView gridVie3w = ScannersListItemListView.View as GridView;
-                    gridVie3w.ColumnHeaderContainerStyle = this.FindResource("HideHeaderStyle") as Style;
+                    GridView scannerGridView = ScannersListItemListView.View as GridView;
+                    scannerGridView.ColumnHeaderContainerStyle = this.FindResource("HideHeaderStyle") as Style;
                 }
 
                 ProfileOperations.CopierProfileInfo.SetOrResetScannerBlockedStatus();
