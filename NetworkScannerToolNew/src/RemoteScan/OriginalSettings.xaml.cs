@@ -761,7 +761,7 @@ namespace NetworkScannerToolNew.RemoteScan
         {
             if (MouseOuter && e.ClickCount == 1 && GdChild.Children.Count > 0)
             {
-                object child = GdChild.Children[0] is Popup ? ((Popup)GdChild.Children[0]).Child : GdChild.Children[0];
+                object child = GdChild.Children[0] is Popup openPopup ? openPopup.Child : GdChild.Children[0];
                 if (child is PaperSize)
                 {
                     ((PaperSize)child).DefaultSelect();
@@ -785,7 +785,7 @@ namespace NetworkScannerToolNew.RemoteScan
         {
             if (MouseOuter && GdChild.Children.Count > 0)
             {
-                object child = GdChild.Children[0] is Popup ? ((Popup)GdChild.Children[0]).Child : GdChild.Children[0];
+                object child = GdChild.Children[0] is Popup openPopup ? openPopup.Child : GdChild.Children[0];
                 if (child is PaperSize)
                 {
                     ((PaperSize)child).DefaultSelect();

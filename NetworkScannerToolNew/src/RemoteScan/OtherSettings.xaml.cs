@@ -316,7 +316,7 @@ namespace NetworkScannerToolNew.RemoteScan
         {
             if (MouseOuter && e.ClickCount == 1 && GdChild.Children.Count > 0)
             {
-                var element = GdChild.Children[0] is Popup ? ((Popup)GdChild.Children[0]).Child : GdChild.Children[0];
+                var element = GdChild.Children[0] is Popup openPopup ? openPopup.Child : GdChild.Children[0];
                 if (element is ExposureModeCtrl)
                 {
                     ((ExposureModeCtrl)element).DefaultSelect();
@@ -352,7 +352,7 @@ namespace NetworkScannerToolNew.RemoteScan
         {         
             if (MouseOuter && GdChild.Children.Count > 0)
             {
-                var element = this.GdChild.Children[0] is Popup ? ((Popup)this.GdChild.Children[0]).Child : this.GdChild.Children[0];
+                var element = this.GdChild.Children[0] is Popup openPopup ? openPopup.Child : this.GdChild.Children[0];
                 if (element is ExposureModeCtrl)
                 {
                     ((ExposureModeCtrl)element).DefaultSelect();
