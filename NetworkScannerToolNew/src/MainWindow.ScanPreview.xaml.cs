@@ -344,7 +344,6 @@ namespace NetworkScannerToolNew
                     using (Socket ipsocket = new Socket(ipendpoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp))
                     {
                         ipsocket.Bind(ipendpoint);
-                        ipsocket.Dispose();
                     }
                 }
                 return true;
