@@ -116,7 +116,7 @@ namespace ProfileOperations
                 Uri validFormateMFPUrl = new Uri(URLToMFP);
                 HttpClientHandler proxyhandle = GetProxyHandler(validFormateMFPUrl, proxyInfo);
 
-                IgnoreBadCertificates();
+                IgnoreBadCertificates(proxyhandle);
 
                 HttpClient httpclient = new HttpClient(proxyhandle);
 
@@ -201,12 +201,12 @@ namespace ProfileOperations
             return pHandler;
         }
 
-        public static void IgnoreBadCertificates()
+        public static void IgnoreBadCertificates(HttpClientHandler handler)
         {
-            ServicePointManager.ServerCertificateValidationCallback = AcceptAllCertifications;
+            handler.ServerCertificateCustomValidationCallback = AcceptAllCertifications;
         }
 
-        private static bool AcceptAllCertifications(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
+        private static bool AcceptAllCertifications(HttpRequestMessage request, System.Security.Cryptography.X509Certificates.X509Certificate2 certification, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
         {
             return true;
         }
