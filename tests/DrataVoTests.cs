@@ -97,6 +97,22 @@ namespace NetworkScannerTool.Tests
         }
 
         [Fact]
+        public void NameOverrideThatCannotRenameStillMovesScanUnderItsOwnName()
+        {
+            // The slash makes the new name a path into a folder that does not exist, so the rename fails
+            WriteSettings(flow =>
+            {
+                flow.OverrdScanfileName.Enabled = true;
+                flow.OverrdScanfileName.CustomPrefix.Enabled = true;
+                flow.OverrdScanfileName.CustomPrefix.Value = "Invoice 12/2026";
+            });
+
+            Execute(Receive("a.pdf"), FlowId);
+
+            Assert.True(File.Exists(Path.Combine(Target, "a.pdf")));
+        }
+
+        [Fact]
         public void NameOverrideWithThePanelsDefaultNamesScanByTodaysDate()
         {
             // What the profile page saves when the name panel was not opened: the culture's first date format

@@ -404,7 +404,7 @@ namespace DrataVo
         {
             bool isOk = false;
             string strFile = strScannedFileName;
-            strNewFileName = string.Empty;
+            strNewFileName = strScannedFileName;
             try
             {
                 LogUtility.Logger.WriteLog(string.Format("Rename operation of {0} Started", strFile), "ProcessRenameFile()");
