@@ -215,21 +215,21 @@ namespace NetworkScannerToolNew
                 string strargs = string.Empty;
                 strargs = ConvertBytesToString(recBytes, sizeread);
 
-                if (strargs.ToUpper().Contains("USER"))
+                if (strargs.ToUpper().StartsWith("USER"))
                 {
                     SendMessage(socket, "331 User name ok, need password. \r\n");
                 }
-                else if (strargs.ToUpper().Contains("PASS"))
+                else if (strargs.ToUpper().StartsWith("PASS"))
                 {
                     SendMessage(socket, "230 User successfully logged in. \r\n");
                 }
 
-                else if (strargs.ToUpper().Contains("TYPE"))
+                else if (strargs.ToUpper().StartsWith("TYPE"))
                 {
                     SendMessage(socket, "200 Type set to I\r\n");
                 }
 
-                else if (strargs.ToUpper().Contains("PORT"))
+                else if (strargs.ToUpper().StartsWith("PORT"))
                 {
                     string[] IPwithPORTcmd = strargs.Split(',');
                     string portIPAddress = IPwithPORTcmd[0].Replace("PORT ", "") + "." + IPwithPORTcmd[1] + "."
