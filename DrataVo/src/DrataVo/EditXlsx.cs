@@ -1481,14 +1481,16 @@ namespace DrataVo
             }
         }
 
-        private void FileCopyToOrg(string szOrgPath, bool bResult)
+        private bool FileCopyToOrg(string szOrgPath, bool bResult)
         {
+            bool bCopied = false;
             try
             {
                 string strPath = string.Empty;
                 if (bResult)
                 {
                     File.Copy(_szTempPath, szOrgPath, true);
+                    bCopied = true;
                 }
                 _szTempPath = Path.GetDirectoryName(strPath);
                 SerializeManager.FileHelper.DeleteDirectoryContents(strPath);
@@ -1498,6 +1500,7 @@ namespace DrataVo
             {
                 LogUtility.Logger.WriteLog(ex.Message, "FileCopyToOrg()");
             }
+            return bCopied;
         }
 
         private bool UnCompression()
@@ -1607,7 +1610,7 @@ namespace DrataVo
 
                 if (bResult)
                 {
-                    FileCopyToOrg(szFilePath, bResult);
+                    bResult = FileCopyToOrg(szFilePath, bResult);
                 }
 
             }
