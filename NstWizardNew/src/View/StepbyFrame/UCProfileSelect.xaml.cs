@@ -167,6 +167,8 @@ namespace NstWizardNew.View.StepbyFrame
             }
             else
             {
+                _nstData = new NSTData();
+                _scannerList = _nstData.ScannerData;
                 _profiles = new Profiles();
                 _availableProfiels = new AvailableProfiles();
                 _myProfiles = new MyProfiles();
