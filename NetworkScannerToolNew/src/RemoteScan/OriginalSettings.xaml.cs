@@ -43,6 +43,7 @@ namespace NetworkScannerToolNew.RemoteScan
         private CustomSize customSize;
         public bool MouseOuter = true;
         private static SemaphoreSlim m_lockSession = new SemaphoreSlim(1);
+        private string SavedOriginalSize, SavedOriginalSizeDisplay, SavedSendSize, SavedRotation;
         #endregion   
 
         #region Initialize
@@ -53,6 +54,10 @@ namespace NetworkScannerToolNew.RemoteScan
             MfpIpAddress = MfpIp;
             OsaPortNo = OsaPort;
             ins = RemoteScanSession.GetInstance();
+            SavedOriginalSize = ins.OriginalSize;
+            SavedOriginalSizeDisplay = ins.OriginalSizeDisplay;
+            SavedSendSize = ins.SendSize;
+            SavedRotation = ins.Rotation;
             InitializeUI();
             
            
@@ -741,9 +746,11 @@ namespace NetworkScannerToolNew.RemoteScan
         }
         private void CancelBtn_Click(object sender, RoutedEventArgs e)
         {
-            ins.OriginalSize = "auto";
-            ins.SendSize = "auto";
-            ins.Rotation = "rot_off";
+            ins.OriginalSize = SavedOriginalSize;
+            ins.OriginalSizeDisplay = SavedOriginalSizeDisplay;
+            ins.SendSize = SavedSendSize;
+            ins.Rotation = SavedRotation;
+            PaperSize.OriginalSizeBuf = SavedOriginalSize;
             Close();
         }
 
