@@ -175,19 +175,19 @@ namespace NetworkScannerToolNew.RemoteScan
             else if (ControlType == 1)
             {
                 this.ListItemsMap = this.ins.Options.SendSizeOption.GetCapableOptions();
-                // For send size the buffer holds the display label, not the key, which matches the
-                // label comparison made in the loop below.
+                // For send size the buffer holds the display label, not the key, and the session or
+                // default key is turned into its label, to match the label comparison made below.
                 if (!string.IsNullOrEmpty(SendSizeDisplayBuf))
                 {
                     KeyValue = SendSizeDisplayBuf;
                 }
                 else if (string.IsNullOrEmpty(this.ins.SendSize))
                 {
-                    KeyValue = this.ins.Options.SendSizeOption.GetDefaultKey();
+                    this.ListItemsMap.TryGetValue(this.ins.Options.SendSizeOption.GetDefaultKey(), out KeyValue);
                 }
                 else
                 {
-                    KeyValue = this.ins.SendSize;
+                    this.ListItemsMap.TryGetValue(this.ins.SendSize, out KeyValue);
                 }
             }
             else if (ControlType == 2)
@@ -277,10 +277,12 @@ namespace NetworkScannerToolNew.RemoteScan
             // Clears the check on the row highlighted at construction and paints it with the
             // highlight brush. It then writes the Name of every row still checked to this control
             // type's session field; with several checked rows, the last in list order wins.
-            // Requires _selectedItem to be non-null.
-            this._selectedItem.isChecked = false;
-            SolidColorBrush isSelectedColor = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF01476F");
-            this._selectedItem.selectionColor = isSelectedColor;
+            if (this._selectedItem != null)
+            {
+                this._selectedItem.isChecked = false;
+                SolidColorBrush isSelectedColor = (SolidColorBrush)new BrushConverter().ConvertFrom("#FF01476F");
+                this._selectedItem.selectionColor = isSelectedColor;
+            }
             foreach (SizeItem sItem in this.lvSizeList.Items)
             {
                 if (sItem.isChecked)
@@ -310,8 +312,7 @@ namespace NetworkScannerToolNew.RemoteScan
         /// Wired to the ListBox SelectionChanged event and also called by DefaultSelect with null
         /// arguments, so it reads only lvSizeList.SelectedItem and never e. Original size updates
         /// both session fields and both static buffers. Send size updates only the static buffers,
-        /// leaving the session SendSize unchanged. Exposure mode stores the label, not the key, in
-        /// the session.
+        /// leaving the session SendSize unchanged. Exposure mode stores the key in the session.
         /// </summary>
         public void lvSizeList_ItemClick(object sender, SelectionChangedEventArgs e)
         {
@@ -335,7 +336,7 @@ namespace NetworkScannerToolNew.RemoteScan
                 }
                 else
                 {
-                    this.ins.ExposureMode = item.sizeName;
+                    this.ins.ExposureMode = item.Name;
                 }
 
                 this.animation_Completed(null, null);
